@@ -3,7 +3,6 @@ using System.Data;
 using System.Data.Common;
 using BelmeRex;
 using BelmeRex.XmlControl;
-using BelmeRex.Design;
 using System.Web.UI;
 
 namespace BelmeRex.XPage
