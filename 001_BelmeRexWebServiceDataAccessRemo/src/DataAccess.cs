@@ -35,6 +35,7 @@ namespace BelmeRex.WebServiceDataAccessRemotingObject {
 			}
 			temp += "/DataAccess.soap";
 			ConfigureProxy(this.GetType(), temp);
+			if (_tp == null) _tp = System.Runtime.Remoting.RemotingServices.Connect(this.GetType(), temp);
 		}
 
 		public static void ReadVirtualDirectory() {
@@ -277,6 +278,7 @@ namespace BelmeRex.WebServiceDataAccessRemotingObject {
 			}
 			temp += "/User.soap";
 			ConfigureProxy(this.GetType(), temp);
+			if (_tp == null) _tp = System.Runtime.Remoting.RemotingServices.Connect(this.GetType(), temp);
 		}
 
         public object RemotingReference 
