@@ -272,7 +272,7 @@ namespace BelmeRex.XBackup
 		/// Doubles single quotes so the value can sit inside a T-SQL string literal; null becomes
 		/// an empty string.
 		/// </summary>
-		private static string QuoteLiteral(string value)
+		internal static string QuoteLiteral(string value)
 		{
 			return (value ?? "").Replace("'", "''");
 		}
@@ -281,7 +281,7 @@ namespace BelmeRex.XBackup
 		/// Brackets a T-SQL identifier and doubles any closing bracket, so a name like a]b becomes
 		/// [a]]b].
 		/// </summary>
-		private static string QuoteName(string value)
+		internal static string QuoteName(string value)
 		{
 			return "[" + (value ?? "").Replace("]", "]]") + "]";
 		}
@@ -549,7 +549,7 @@ namespace BelmeRex.XBackup
 				
 				string siteSettingDataBase = QuoteName(this.databaseName);
 				Wait wait = new Wait();
-                wait.Message = "账套：(" + this.databaseName + ")" + this.remark + " 正在恢复中，请稍侯......";
+                wait.ShowText = "账套：(" + this.databaseName + ")" + this.remark + " 正在恢复中，请稍侯......";
 				wait.Show();
 				wait.Refresh();
 				SQLServer sql =new SQLServerClass();

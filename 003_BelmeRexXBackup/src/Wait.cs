@@ -80,7 +80,7 @@ namespace BelmeRex.XBackup
         /// This is the wait text, shown centred in a fixed 504-pixel label. Set it from the UI
         /// thread.
         /// </summary>
-        public string Message
+        public string ShowText
         {
             set { this.label1.Text = value; }
             get { return label1.Text; }
