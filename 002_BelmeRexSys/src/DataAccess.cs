@@ -6,12 +6,9 @@ using System.Net.Sockets;
 using System.Resources;
 using BelmeRex;
 using BelmeRex.XForm;
-using BelmeRex.XReport;
+using BelmeRex.XBackup;
 using BelmeRex.XSheet;
 using BelmeRex.Sys;
-using BF = BelmeRex.XForm.BaseComponent;
-using DF = BelmeRex.XForm.DBComponent;
-using RF = BelmeRex.XReport.ReportComponent;
 
 namespace BelmeRex.Sys
 {

@@ -4,6 +4,7 @@ using System.Data;
 using System.Data.SqlClient;
 using System.Windows.Forms;
 using BelmeRex.DataAccessProxy;
+using BelmeRex.XBackup;
 
 namespace BelmeRex.Sys
 {
@@ -15,7 +16,7 @@ namespace BelmeRex.Sys
 		string sRelation=null;
 		string allowchild=null;
 		
-		DataAccess da=new DataAccess();
+		DataAccessProxy.DataAccess da=new DataAccessProxy.DataAccess();
 		public string infile="";
 		public string indatabase="";
 		public bool allowdomain;

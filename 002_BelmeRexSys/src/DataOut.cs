@@ -2,8 +2,8 @@ using System;
 using System.IO;
 using System.Data;
 using System.Windows.Forms;
-using BelmeRex.DataAccessProxy;
 using Business.Sys;
+using BelmeRex.XBackup;
 
 namespace BelmeRex.Sys
 {
@@ -19,7 +19,7 @@ namespace BelmeRex.Sys
 		private DataSet TempDS = new DataSet();
 		private string sRelation = null;
 		private string allowchild = null;
-		private DataAccess da = new DataAccess();
+		private DataAccessProxy.DataAccess da = new DataAccessProxy.DataAccess();
 		private Wait waitout = new Wait();
 		#endregion
 

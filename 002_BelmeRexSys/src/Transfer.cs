@@ -7,6 +7,7 @@ namespace BelmeRex.Sys
 	using System.Windows.Forms;
 	using BelmeRex.XForm;
 	using BelmeRex.XSheet;
+	using BelmeRex.XBackup;
 
 	using C1.Win.C1TrueDBGrid;
 
@@ -1223,7 +1224,7 @@ namespace BelmeRex.Sys
         private static bool IsInFolder(string basePath,string path)
         {
             string root=Path.GetFullPath(basePath);
-            if(!root.EndsWith("\\")) root+="\\";
+            if(!root.EndsWith(Path.DirectorySeparatorChar.ToString())) root+=Path.DirectorySeparatorChar;
             string full=Path.GetFullPath(path);
             return full.ToLower().StartsWith(root.ToLower());
         }

@@ -434,7 +434,7 @@ namespace BelmeRex.Sys
 		{
 			try
 			{
-				DataAccess da=new DataAccess();
+				DataAccessProxy.DataAccess da=new DataAccessProxy.DataAccess();
 				string strServerName=da.GetServerName();
 				// The server name is written only when none is stored yet, so an existing setting
 				// is never overwritten.

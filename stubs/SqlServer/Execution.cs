@@ -18,11 +18,11 @@ namespace SqlServerStandIn
 
 		static Dictionary<string, object> NewVars() { return new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase); }
 
-		SqliteConnection Conn(string db)
+		SqliteConnection Conn(string db, bool create = false)
 		{
 			SqliteConnection c;
 			string key = db.ToLowerInvariant();
-			if (!m_Conns.TryGetValue(key, out c) || c.State != ConnectionState.Open) m_Conns[key] = c = m_Host.Storage.Open(db);
+			if (create || !m_Conns.TryGetValue(key, out c) || c.State != ConnectionState.Open) m_Conns[key] = c = m_Host.Storage.Open(db, create);
 			return c;
 		}
 
@@ -80,7 +80,7 @@ namespace SqlServerStandIn
 			else if ((w0 == "create" || w0 == "drop") && w1 == "database")
 			{
 				string db = Name(st, 2);
-				if (w0 == "create") Conn(db); else { if (string.Compare(db, m_Db, true) == 0) m_Db = "master"; m_Conns.Remove(db.ToLowerInvariant()); m_Host.Storage.Drop(db); }
+				if (w0 == "create") Conn(db, true); else { if (string.Compare(db, m_Db, true) == 0) m_Db = "master"; m_Conns.Remove(db.ToLowerInvariant()); m_Host.Storage.Drop(db); }
 			}
 			else if ((w0 == "create" || w0 == "alter") && (w1 == "proc" || w1 == "procedure")) CreateProc(st, src, w0 == "alter");
 			else if (w0 == "drop" && (w1 == "proc" || w1 == "procedure")) Storage.Exec(Conn(m_Db), "DELETE FROM __procedures WHERE name = @n", "@n", Name(st, 2));
@@ -139,7 +139,7 @@ namespace SqlServerStandIn
 
 		object Eval(List<Tok> expr, Dictionary<string, object> vars)
 		{
-			using (SqliteCommand cmd = Command(expr, vars, "SELECT " + Translator.ToSqlite(expr)))
+			using (SqliteCommand cmd = Command(expr, vars, "SELECT " + Translator.ToSqlite(expr, m_Db)))
 			{
 				object v = cmd.ExecuteScalar();
 				return v == null ? DBNull.Value : v;
@@ -151,7 +151,7 @@ namespace SqlServerStandIn
 			string w0 = st[0].Lower;
 			int cmdCode = w0 == "select" ? 0xC1 : w0 == "insert" ? 0xC3 : w0 == "delete" || w0 == "truncate" ? 0xC4 : w0 == "update" ? 0xC5 : 0;
 			if (m_FmtOnly && cmdCode != 0xC1) { w.Done(done, 0, 0, 0); return; }
-			using (SqliteCommand cmd = Command(st, vars, Translator.ToSqlite(st)))
+			using (SqliteCommand cmd = Command(st, vars, Translator.ToSqlite(st, m_Db)))
 			using (SqliteDataReader r = cmd.ExecuteReader())
 			{
 				if (r.FieldCount > 0) { w.Done(done, TdsWriter.Count, 0xC1, Rows(w, r)); return; }

@@ -214,13 +214,19 @@ namespace SqlServerStandIn
 			r.P = BitConverter.ToUInt16(m, 44);
 			byte[] pw = r.Take(BitConverter.ToUInt16(m, 46) * 2);
 			for (int i = 0; i < pw.Length; i++) { int b = pw[i] ^ 0xA5; pw[i] = (byte)(((b & 0x0F) << 4) | (b >> 4)); }
-			if (string.Compare(user, "sa", true) != 0 || Encoding.Unicode.GetString(pw) != m_Host.Password)
+			bool ok = string.Compare(user, "sa", true) == 0 && Encoding.Unicode.GetString(pw) == m_Host.Password;
+			if (db == "") db = "master";
+			if (ok && !m_Host.Storage.Exists(db))
+			{
+				w.Message(0xAA, 4060, 1, 11, "Cannot open database \"" + db + "\" requested by the login. The login failed.");
+				ok = false;
+			}
+			if (!ok)
 			{
 				w.Message(0xAA, 18456, 1, 14, "Login failed for user '" + user + "'.");
 				w.Done(0xFD, TdsWriter.Error, 0, 0);
 				return false;
 			}
-			if (db == "") db = "master";
 			try { Conn(db); }
 			catch (Exception e) { Fail(w, e); return false; }
 			m_Db = m_LoginDb = db;

@@ -46,10 +46,18 @@ namespace SqlServerStandIn
 			return Path.Combine(m_Dir, name.Replace('\\', '_') + ".db");
 		}
 
-		public bool Exists(string db) { return File.Exists(FileOf(db)); }
-
-		public SqliteConnection Open(string db)
+		/// master and msdb always exist; other databases once CREATE DATABASE or RESTORE DATABASE made their file.
+		public bool Exists(string db)
 		{
+			string name = db.ToLowerInvariant();
+			return name == "master" || name == "msdb" || File.Exists(FileOf(db));
+		}
+
+		public SqliteConnection Open(string db, bool create)
+		{
+			if (create == Exists(db))
+				throw create ? new SqlError(1801, "Database '" + db + "' already exists. Choose a different database name.")
+					: new SqlError(911, "Database '" + db + "' does not exist. Make sure that the name is entered correctly.");
 			Directory.CreateDirectory(m_Dir);
 			SqliteConnection c = new SqliteConnection("Data Source=" + FileOf(db) + ";Default Timeout=5");
 			c.Open();
@@ -84,6 +92,7 @@ namespace SqlServerStandIn
 
 		public void Drop(string db)
 		{
+			if (!File.Exists(FileOf(db))) throw new SqlError(3701, "Cannot drop the database '" + db + "', because it does not exist or you do not have permission.");
 			Close(db);
 			File.Delete(FileOf(db));
 		}

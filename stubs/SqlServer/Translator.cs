@@ -1,5 +1,5 @@
 // Stand-in for SQL Server: turns the T-SQL the project sends into SQLite statements (tokens, statement
-// splitting, TOP, [names], N'' strings, dbo., common functions, identity columns, (max) sizes).
+// splitting, TOP, [names], N'' strings, dbo., common functions (db_name() too), identity columns, (max) sizes).
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -153,7 +153,7 @@ namespace SqlServerStandIn
 		static List<Tok> Parse(string s) { List<Tok> l = Tokenize(s); foreach (Tok t in l) t.Sp = true; return l; }
 
 		/// Rewrites one statement's tokens from T-SQL to SQLite.
-		public static string ToSqlite(List<Tok> src)
+		public static string ToSqlite(List<Tok> src, string db)
 		{
 			List<Tok> o = new List<Tok>();
 			bool createTable = src.Count > 1 && src[0].Is("create") && src[1].Is("table");
@@ -177,6 +177,7 @@ namespace SqlServerStandIn
 				{
 					string w = t.Lower;
 					if (w == "getdate" || w == "current_timestamp") { Add(o, "strftime('%Y-%m-%d %H:%M:%f','now','localtime')", t.Sp); i += 2; continue; }
+					if (w == "db_name" && i + 2 < src.Count && src[i + 2].T == ")") { Add(o, Quote(db), t.Sp); i += 2; continue; }
 					if (w == "scope_identity") { Add(o, "last_insert_rowid()", t.Sp); i += 2; continue; }
 					if (w == "newid") { Add(o, "lower(hex(randomblob(4))||'-'||hex(randomblob(2))||'-'||hex(randomblob(2))||'-'||hex(randomblob(2))||'-'||hex(randomblob(6)))", t.Sp); i += 2; continue; }
 					if (w == "isnull") { Add(o, "ifnull", t.Sp); continue; }
