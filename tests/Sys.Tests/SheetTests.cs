@@ -24,12 +24,12 @@ public class SheetTests
 
 	static void Convert(string[] a)
 	{
-		InFolder.OrdersSheet("Orders.xml", "{Where SheetID = '[Parent!txtSheetID.Text]'}");
+		InFolder.OrdersSheet("Orders.xml", "{Where SheetID = '[!txtSheetID.Text]'}");
 		InFolder.Schema(Path.Combine(InFolder.Dir, "Xml/Delivery.xsd"), "Delivery", false);
 		File.WriteAllText(Path.Combine(InFolder.Dir, "Xml/Delivery.xml"), "<Sheet MainTable=\"Delivery\">"
-			+ "<Table Name=\"Delivery\" Load=\"true\" From=\"Orders\" Type=\"单据\"><SQL>Select * From Delivery {Where DeliveryID = '[Parent!txtDeliveryID.Text]'}</SQL>"
+			+ "<Table Name=\"Delivery\" Load=\"true\" From=\"Orders\" Type=\"单据\"><SQL>Select * From Delivery {Where DeliveryID = '[!txtDeliveryID.Text]'}</SQL>"
 			+ "<Column Name=\"CustomerID\" From=\"#CustomerID\"/><Column Name=\"Total\" From=\"#Amount * 2\"/></Table>"
-			+ "<Table Name=\"DeliveryDetail\" Load=\"true\" From=\"OrdersDetail\"><SQL>Select * From DeliveryDetail {Where DeliveryID = '[Parent!txtDeliveryID.Text]'}</SQL>"
+			+ "<Table Name=\"DeliveryDetail\" Load=\"true\" From=\"OrdersDetail\"><SQL>Select * From DeliveryDetail {Where DeliveryID = '[!txtDeliveryID.Text]'}</SQL>"
 			+ "<Column Name=\"Goods\" From=\"@Goods\"/><Column Name=\"Qty\" From=\"@Qty + 1\"/></Table></Sheet>");
 		string id = null;
 		Assert.Equal("", InFolder.Texts(delegate { id = new Transfer().SheetToSheet(Parent("txtSheetID", "S1"), "Delivery", a[0], "Orders.xsd", "Orders.xml", "Delivery.xsd", "Delivery.xml"); }));

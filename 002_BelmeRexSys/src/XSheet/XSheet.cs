@@ -48,7 +48,7 @@ namespace BelmeRex.XSheet
 	/// <code>
 	/// &lt;Sheet MainTable="主表名"&gt;
 	///   &lt;Table Name="表名" Caption="标题" Load="true" Local="" From="转换来源表" Type="Sheet" SQLDebug="false"&gt;
-	///     &lt;SQL&gt;装载SQL，可含{...[表达式]...}，按本单据求值（XFormYaccClass.RegexSql：Parent是父窗口，Cols是已装载的主表）&lt;/SQL&gt;
+	///     &lt;SQL&gt;装载SQL，可含{...[表达式]...}，按父窗口求值（XFormYaccClass.RegexSql）&lt;/SQL&gt;
 	///     &lt;Column Name="列名" From="转换表达式" Expression="列表达式"/&gt;
 	///   &lt;/Table&gt;
 	/// &lt;/Sheet&gt;
@@ -171,7 +171,7 @@ namespace BelmeRex.XSheet
 				TablePropertyStruct tps=(TablePropertyStruct)htTableProperties[strTable];
 				if(!tps.Load || tps.SQL==null || tps.SQL.Trim()=="" || !DataSet.Tables.Contains(strTable)) continue;
 
-				string sql=XFormYaccClass.RegexSql(tps.SQL,this);
+				string sql=XFormYaccClass.RegexSql(tps.SQL,ParentXForm);
 				if(tps.SQLDebug)
 					MessageBox.Show(sql,Text+"："+strTable,MessageBoxButtons.OK,MessageBoxIcon.Information);
 				if(da==null) da=new DataAccessProxy.DataAccess();
