@@ -43,21 +43,12 @@ public class StandIns : IDisposable
 	/// <summary>Starts a SQL Server stand-in and a remoting server stand-in on it; returns the server's url.</summary>
 	public string StartServer()
 	{
-		int sqlPort = FreePort(), port = FreePort();
+		int sqlPort = StandInServers.FreePort(), port = StandInServers.FreePort();
 		string dir = Path.Combine(Folder, "site" + servers.Count);
 		SqlServerHost sql = new SqlServerHost(Path.Combine(dir, "sql"), sqlPort, SaPassword);
 		sql.Start();
 		sqls.Add(sql);
-		string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "RemotingServer", "BelmeRex.DataAccessRemotingObject.exe");
-		string args = "--port " + port + " --data \"" + Path.Combine(dir, "server") + "\" --sql-server 127.0.0.1," + sqlPort + " --sa-password " + SaPassword;
-		bool bMono = Type.GetType("Mono.Runtime") != null;
-		ProcessStartInfo psi = new ProcessStartInfo(bMono ? "mono" : exe, bMono ? "\"" + exe + "\" " + args : args);
-		psi.UseShellExecute = false;
-		psi.RedirectStandardInput = true;
-		psi.RedirectStandardOutput = true;
-		Process server = Process.Start(psi);
-		servers.Add(server);
-		server.StandardOutput.ReadLine();
+		servers.Add(StandInServers.StartRemotingServer(port, Path.Combine(dir, "server"), sqlPort, SaPassword));
 		string url = "127.0.0.1:" + port;
 		sqlOf[url] = "127.0.0.1," + sqlPort;
 		return url;
@@ -92,22 +83,9 @@ public class StandIns : IDisposable
 		config.AppSettings.Settings.Add(key, value);
 	}
 
-	static int FreePort()
-	{
-		TcpListener l = new TcpListener(IPAddress.Loopback, 0);
-		l.Start();
-		int port = ((IPEndPoint)l.LocalEndpoint).Port;
-		l.Stop();
-		return port;
-	}
-
 	public void Dispose()
 	{
-		foreach (Process server in servers)
-		{
-			server.StandardInput.Close();
-			if (!server.WaitForExit(10000)) server.Kill();
-		}
+		foreach (Process server in servers) StandInServers.Stop(server);
 		foreach (SqlServerHost sql in sqls) sql.Stop();
 		try { Directory.Delete(Folder, true); } catch (IOException) { }
 	}

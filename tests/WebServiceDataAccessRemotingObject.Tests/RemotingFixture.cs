@@ -24,18 +24,10 @@ public class RemotingFixture : IDisposable
 
 	public RemotingFixture()
 	{
-		int sqlPort = FreePort(), port = FreePort();
+		int sqlPort = StandInServers.FreePort(), port = StandInServers.FreePort();
 		sql = new SqlServerHost(Path.Combine(strFolder, "sql"), sqlPort, "sa-pw");
 		sql.Start();
-		string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "RemotingServer", "BelmeRex.DataAccessRemotingObject.exe");
-		string args = "--port " + port + " --data \"" + Path.Combine(strFolder, "server") + "\" --sql-server 127.0.0.1," + sqlPort + " --sa-password sa-pw";
-		bool bMono = Type.GetType("Mono.Runtime") != null;
-		ProcessStartInfo psi = new ProcessStartInfo(bMono ? "mono" : exe, bMono ? "\"" + exe + "\" " + args : args);
-		psi.UseShellExecute = false;
-		psi.RedirectStandardInput = true;
-		psi.RedirectStandardOutput = true;
-		server = Process.Start(psi);
-		server.StandardOutput.ReadLine();
+		server = StandInServers.StartRemotingServer(port, Path.Combine(strFolder, "server"), sqlPort, "sa-pw");
 		Url = "127.0.0.1:" + port;
 		Data = new DataAccess(Url);
 		User = new User(Url);
@@ -44,19 +36,9 @@ public class RemotingFixture : IDisposable
 		Data.ExecNoTranSQL(Book, "create procedure AddQty @GoodsID varchar(20), @Qty int as update Goods set Qty = Qty + @Qty where GoodsID = @GoodsID");
 	}
 
-	static int FreePort()
-	{
-		TcpListener l = new TcpListener(IPAddress.Loopback, 0);
-		l.Start();
-		int port = ((IPEndPoint)l.LocalEndpoint).Port;
-		l.Stop();
-		return port;
-	}
-
 	public void Dispose()
 	{
-		server.StandardInput.Close();
-		if (!server.WaitForExit(10000)) server.Kill();
+		StandInServers.Stop(server);
 		sql.Stop();
 		try { Directory.Delete(strFolder, true); } catch (IOException) { }
 	}
