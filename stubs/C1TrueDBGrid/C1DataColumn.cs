@@ -12,7 +12,6 @@ namespace C1.Win.C1TrueDBGrid
         internal C1TrueDBGrid Grid;
         internal DataGridViewColumn Column = new DataGridViewTextBoxColumn();
         private ValueItems valueItems;
-        internal bool AllowFocus = true;
         public object DefaultValue;
         public string FooterText;
 
@@ -48,7 +47,6 @@ namespace C1.Win.C1TrueDBGrid
         /// <summary>The value in the grid's current row.</summary>
         public object Value
         {
-            get { return CellValue(Grid.Row); }
             set { Grid.Rows[Grid.Row].Cells[Column.Index].Value = value; }
         }
 
@@ -75,14 +73,12 @@ namespace C1.Win.C1TrueDBGrid
     public class ValueItems
     {
         private C1DataColumn owner;
-        private PresentationEnum presentation;
 
         internal ValueItems(C1DataColumn owner) { this.owner = owner; }
 
         public PresentationEnum Presentation
         {
-            get { return presentation; }
-            set { presentation = value; owner.SetPresentation(value); }
+            set { owner.SetPresentation(value); }
         }
     }
 
@@ -163,12 +159,11 @@ namespace C1.Win.C1TrueDBGrid
 
         private DataGridViewColumn Col { get { return column.Column; } }
         public bool Visible { get { return Col.Visible; } set { Col.Visible = value; } }
-        public int Width { get { return Col.Width; } set { Col.Width = value; } }
-        public bool Locked { get { return Col.ReadOnly; } set { Col.ReadOnly = value; } }
-        public bool AllowFocus { get { return column.AllowFocus; } set { column.AllowFocus = value; } }
+        public int Width { set { Col.Width = value; } }
+        public bool Locked { set { Col.ReadOnly = value; } }
+        public bool AllowFocus;
         public bool AllowSizing
         {
-            get { return Col.Resizable != DataGridViewTriState.False; }
             set { Col.Resizable = value ? DataGridViewTriState.True : DataGridViewTriState.False; }
         }
         public Style Style { get { return new Style(Col.DefaultCellStyle); } }
@@ -186,16 +181,6 @@ namespace C1.Win.C1TrueDBGrid
 
         public AlignHorzEnum HorizontalAlignment
         {
-            get
-            {
-                switch (style.Alignment)
-                {
-                    case DataGridViewContentAlignment.MiddleLeft: return AlignHorzEnum.Near;
-                    case DataGridViewContentAlignment.MiddleCenter: return AlignHorzEnum.Center;
-                    case DataGridViewContentAlignment.MiddleRight: return AlignHorzEnum.Far;
-                }
-                return AlignHorzEnum.General;
-            }
             set
             {
                 switch (value)

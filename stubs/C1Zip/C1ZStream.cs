@@ -47,16 +47,6 @@ namespace C1.C1Zip
 			baseStream.Flush();
 		}
 
-		public override void Close()
-		{
-			if (baseStream != null)
-			{
-				Flush();
-				baseStream = null;
-			}
-			base.Close();
-		}
-
 		public override bool CanRead { get { return false; } }
 		public override bool CanSeek { get { return false; } }
 		public override bool CanWrite { get { return true; } }

@@ -56,7 +56,7 @@ namespace Excel
 		/// <summary>Closes every workbook without saving.</summary>
 		public void Quit()
 		{
-			workbooks.Clear();
+			workbooks = new Workbooks(this);
 		}
 	}
 
@@ -81,11 +81,6 @@ namespace Excel
 		internal Workbook Active
 		{
 			get { return list.Count == 0 ? null : (Workbook)list[list.Count - 1]; }
-		}
-
-		internal void Clear()
-		{
-			list.Clear();
 		}
 	}
 

@@ -12,7 +12,6 @@ namespace System.Windows.Forms.Design
 
             public string Description
             {
-                get { return dialog.Description; }
                 set { dialog.Description = value; }
             }
 

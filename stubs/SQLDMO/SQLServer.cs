@@ -26,8 +26,7 @@ namespace SQLDMO
 
         public void Connect(string serverName, string login, string password)
         {
-            string cs = "data source=" + serverName + ";pooling=false;";
-            cs += loginSecure ? "integrated security=SSPI" : "user id=" + login + ";pwd=" + password;
+            string cs = "data source=" + serverName + ";pooling=false;user id=" + login + ";pwd=" + password;
             // Connecting proves the server and login, as the real Connect does.
             using (SqlConnection conn = new SqlConnection(cs))
                 conn.Open();
@@ -69,11 +68,9 @@ namespace SQLDMO
             this.connect = connect;
         }
 
-        /// <summary>Runs the batch; length is the statement length SQL-DMO takes (0 = all of it).</summary>
+        /// <summary>Runs the batch (callers pass length 0: all of it).</summary>
         public DataSet ExecuteWithResults(string command, int length)
         {
-            if (length > 0)
-                command = command.Substring(0, length);
             DataSet ds = new DataSet();
             using (SqlConnection conn = new SqlConnection(connect))
             {

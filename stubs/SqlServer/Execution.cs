@@ -1,5 +1,5 @@
-// Stand-in for SQL Server: runs a session's T-SQL on SQLite (USE, CREATE/DROP DATABASE, BACKUP, RESTORE,
-// stored procedures, DECLARE/SET variables, transactions) and sends results as typed TDS result sets.
+// Stand-in for SQL Server: runs a session's T-SQL on SQLite (USE, CREATE DATABASE, BACKUP, RESTORE,
+// stored procedures, SET variables, transactions) and sends results as typed TDS result sets.
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -77,30 +77,22 @@ namespace SqlServerStandIn
 				m_Db = db;
 				w.EnvChange(1, db, old);
 			}
-			else if ((w0 == "create" || w0 == "drop") && w1 == "database")
-			{
-				string db = Name(st, 2);
-				if (w0 == "create") Conn(db, true); else { if (string.Compare(db, m_Db, true) == 0) m_Db = "master"; m_Conns.Remove(db.ToLowerInvariant()); m_Host.Storage.Drop(db); }
-			}
-			else if ((w0 == "create" || w0 == "alter") && (w1 == "proc" || w1 == "procedure")) CreateProc(st, src, w0 == "alter");
-			else if (w0 == "drop" && (w1 == "proc" || w1 == "procedure")) Storage.Exec(Conn(m_Db), "DELETE FROM __procedures WHERE name = @n", "@n", Name(st, 2));
+			else if (w0 == "create" && w1 == "database") Conn(Name(st, 2), true);
+			else if (w0 == "create" && (w1 == "proc" || w1 == "procedure")) CreateProc(st, src);
 			else if (w0 == "backup") Backup(st, vars);
 			else if (w0 == "restore") Restore(st, vars);
 			else if (w0 == "exec" || w0 == "execute") Exec(w, st, vars);
-			else if (w0 == "declare") Declare(st, vars);
 			else if (w0 == "set")
 			{
 				if (st[1].K == TK.Var) vars[st[1].T] = Eval(st.GetRange(3, st.Count - 3), vars);
 				else if (w1 == "fmtonly") m_FmtOnly = st.Count > 2 && st[2].Is("on");
 			}
-			else if (w0 == "begin" && (w1 == "tran" || w1 == "transaction")) Sqlite("BEGIN");
-			else if (w0 == "commit" || w0 == "rollback") Sqlite(w0.ToUpperInvariant());
 			else if (w0 == "return")
 			{
 				m_Return = st.Count > 1 ? Convert.ToInt32(Eval(st.GetRange(1, st.Count - 1), vars)) : 0;
 				return false;
 			}
-			else if (w0 != "print")
+			else
 			{
 				Query(w, st, vars, done);
 				return true;
@@ -139,7 +131,7 @@ namespace SqlServerStandIn
 
 		object Eval(List<Tok> expr, Dictionary<string, object> vars)
 		{
-			using (SqliteCommand cmd = Command(expr, vars, "SELECT " + Translator.ToSqlite(expr, m_Db)))
+			using (SqliteCommand cmd = Command(expr, vars, "SELECT " + Translator.ToSqlite(expr)))
 			{
 				object v = cmd.ExecuteScalar();
 				return v == null ? DBNull.Value : v;
@@ -149,9 +141,9 @@ namespace SqlServerStandIn
 		void Query(TdsWriter w, List<Tok> st, Dictionary<string, object> vars, int done)
 		{
 			string w0 = st[0].Lower;
-			int cmdCode = w0 == "select" ? 0xC1 : w0 == "insert" ? 0xC3 : w0 == "delete" || w0 == "truncate" ? 0xC4 : w0 == "update" ? 0xC5 : 0;
+			int cmdCode = w0 == "select" ? 0xC1 : w0 == "insert" ? 0xC3 : w0 == "delete" ? 0xC4 : w0 == "update" ? 0xC5 : 0;
 			if (m_FmtOnly && cmdCode != 0xC1) { w.Done(done, 0, 0, 0); return; }
-			using (SqliteCommand cmd = Command(st, vars, Translator.ToSqlite(st, m_Db)))
+			using (SqliteCommand cmd = Command(st, vars, Translator.ToSqlite(st)))
 			using (SqliteDataReader r = cmd.ExecuteReader())
 			{
 				if (r.FieldCount > 0) { w.Done(done, TdsWriter.Count, 0xC1, Rows(w, r)); return; }
@@ -197,7 +189,7 @@ namespace SqlServerStandIn
 		static ColType Column(string decl, Type field, List<object[]> rows, int i)
 		{
 			Type t = null;
-			bool mixed = false, numeric = true, big = decl.Contains("text") || decl.Contains("2147483647") || decl.Contains("image");
+			bool mixed = false, numeric = true, big = decl.Contains("text") || decl.Contains("image");
 			int scale = 0;
 			foreach (object[] row in rows)
 			{
@@ -248,27 +240,6 @@ namespace SqlServerStandIn
 			return Convert.ChangeType(v, t, CultureInfo.InvariantCulture);
 		}
 
-		/// DECLARE @a type [= value], ...
-		void Declare(List<Tok> st, Dictionary<string, object> vars)
-		{
-			for (int i = 1; i < st.Count; )
-			{
-				string name = st[i].T;
-				int depth = 0, eq = -1, j = i + 1;
-				for (; j < st.Count; j++)
-				{
-					if (st[j].T == "(") depth++;
-					if (st[j].T == ")") depth--;
-					if (depth == 0 && st[j].T == "=" && eq < 0) eq = j;
-					if (depth == 0 && st[j].T == ",") break;
-				}
-				string type = Translator.Emit(st.GetRange(i + 1, (eq < 0 ? j : eq) - i - 1)).ToLowerInvariant();
-				if (type.StartsWith("table") || type.StartsWith("cursor")) throw new SqlError(102, "DECLARE of a " + type + " variable is not supported.");
-				vars[name] = eq < 0 ? DBNull.Value : Typed(Eval(st.GetRange(eq + 1, j - eq - 1), vars), type);
-				i = j + 1;
-			}
-		}
-
 		static object Typed(object v, string type)
 		{
 			if (v is DBNull || v == null) return DBNull.Value;
@@ -278,8 +249,8 @@ namespace SqlServerStandIn
 			return v;
 		}
 
-		/// CREATE|ALTER PROCEDURE name @a type [= default] [OUTPUT], ... AS body: kept in __procedures of the database.
-		void CreateProc(List<Tok> st, string src, bool alter)
+		/// CREATE PROCEDURE name @a type [= default] [OUTPUT], ... AS body: kept in __procedures of the database.
+		void CreateProc(List<Tok> st, string src)
 		{
 			string name = Name(st, 2);
 			int i = st[3].T == "." ? 5 : 3, a = Find(st, "as", i);
@@ -306,13 +277,12 @@ namespace SqlServerStandIn
 				i = j;
 			}
 			SqliteConnection c = Conn(m_Db);
-			if (!alter)
-				using (SqliteCommand cmd = new SqliteCommand("SELECT count(*) FROM __procedures WHERE name = @n", c))
-				{
-					cmd.Parameters.Add(new SqliteParameter("@n", name));
-					if (Convert.ToInt32(cmd.ExecuteScalar()) > 0) throw new SqlError(2714, "There is already an object named '" + name + "' in the database.");
-				}
-			Storage.Exec(c, "INSERT OR REPLACE INTO __procedures(name, params, body) VALUES(@n, @p, @b)", "@n", name, "@p", string.Join("\n", ps.ToArray()), "@b", src.Substring(st[a].Pos + 2));
+			using (SqliteCommand cmd = new SqliteCommand("SELECT count(*) FROM __procedures WHERE name = @n", c))
+			{
+				cmd.Parameters.Add(new SqliteParameter("@n", name));
+				if (Convert.ToInt32(cmd.ExecuteScalar()) > 0) throw new SqlError(2714, "There is already an object named '" + name + "' in the database.");
+			}
+			Storage.Exec(c, "INSERT INTO __procedures(name, params, body) VALUES(@n, @p, @b)", "@n", name, "@p", string.Join("\n", ps.ToArray()), "@b", src.Substring(st[a].Pos + 2));
 		}
 
 		/// EXEC [@status =] name [@p =] value [OUTPUT], ... inside a batch.

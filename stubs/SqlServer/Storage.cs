@@ -55,9 +55,8 @@ namespace SqlServerStandIn
 
 		public SqliteConnection Open(string db, bool create)
 		{
-			if (create == Exists(db))
-				throw create ? new SqlError(1801, "Database '" + db + "' already exists. Choose a different database name.")
-					: new SqlError(911, "Database '" + db + "' does not exist. Make sure that the name is entered correctly.");
+			if (!create && !Exists(db))
+				throw new SqlError(911, "Database '" + db + "' does not exist. Make sure that the name is entered correctly.");
 			Directory.CreateDirectory(m_Dir);
 			SqliteConnection c = new SqliteConnection("Data Source=" + FileOf(db) + ";Default Timeout=5");
 			c.Open();
@@ -89,13 +88,6 @@ namespace SqlServerStandIn
 		}
 
 		public void CloseAll() { Close(null); }
-
-		public void Drop(string db)
-		{
-			if (!File.Exists(FileOf(db))) throw new SqlError(3701, "Cannot drop the database '" + db + "', because it does not exist or you do not have permission.");
-			Close(db);
-			File.Delete(FileOf(db));
-		}
 
 		/// Writes a copy of the database into the backup file at the next position; returns position and size.
 		public int Backup(SqliteConnection c, string file, bool init, out long size)

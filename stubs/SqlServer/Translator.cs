@@ -1,5 +1,5 @@
 // Stand-in for SQL Server: turns the T-SQL the project sends into SQLite statements (tokens, statement
-// splitting, TOP, [names], N'' strings, dbo., common functions (db_name() too), identity columns, (max) sizes).
+// splitting, TOP, [names], N'' strings, dbo., getdate(), @@IDENTITY/@@VERSION, identity columns).
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -63,17 +63,8 @@ namespace SqlServerStandIn
 				}
 				else if (char.IsDigit(c) || (c == '.' && i + 1 < n && char.IsDigit(s[i + 1])))
 				{
-					if (c == '0' && i + 1 < n && (s[i + 1] == 'x' || s[i + 1] == 'X'))
-					{
-						i += 2;
-						while (i < n && Uri.IsHexDigit(s[i])) i++;
-						list.Add(new Tok(TK.Num, "X'" + s.Substring(start + 2, i - start - 2) + "'", sp, start));
-					}
-					else
-					{
-						while (i < n && (char.IsDigit(s[i]) || s[i] == '.' || ((s[i] == 'e' || s[i] == 'E') && i + 1 < n && (char.IsDigit(s[i + 1]) || s[i + 1] == '-' || s[i + 1] == '+')))) i += (s[i] == 'e' || s[i] == 'E') ? 2 : 1;
-						list.Add(new Tok(TK.Num, s.Substring(start, i - start), sp, start));
-					}
+					while (i < n && (char.IsDigit(s[i]) || s[i] == '.' || ((s[i] == 'e' || s[i] == 'E') && i + 1 < n && (char.IsDigit(s[i + 1]) || s[i + 1] == '-' || s[i + 1] == '+')))) i += (s[i] == 'e' || s[i] == 'E') ? 2 : 1;
+					list.Add(new Tok(TK.Num, s.Substring(start, i - start), sp, start));
 				}
 				else if (c == '@' || char.IsLetter(c) || c == '_' || c == '#')
 				{
@@ -93,10 +84,10 @@ namespace SqlServerStandIn
 			return list;
 		}
 
-		static readonly string[] Starters = { "select", "insert", "update", "delete", "create", "drop", "alter", "use", "backup", "restore", "exec", "execute", "declare", "set", "print", "begin", "commit", "rollback", "return", "truncate" };
+		static readonly string[] Starters = { "select", "insert", "update", "delete", "create", "use", "backup", "restore", "exec", "execute", "set", "return" };
 
 		/// Splits a batch into statements at ';' and where a statement keyword starts a new statement at depth 0.
-		/// CREATE/ALTER PROCEDURE takes the rest of the batch as its body.
+		/// CREATE PROCEDURE takes the rest of the batch as its body.
 		public static List<List<Tok>> Split(List<Tok> toks)
 		{
 			List<List<Tok>> res = new List<List<Tok>>();
@@ -105,7 +96,7 @@ namespace SqlServerStandIn
 			for (int i = 0; i < toks.Count; i++)
 			{
 				Tok t = toks[i];
-				if (cur.Count >= 2 && (cur[0].Is("create") || cur[0].Is("alter")) && (cur[1].Is("proc") || cur[1].Is("procedure")))
+				if (cur.Count >= 2 && cur[0].Is("create") && (cur[1].Is("proc") || cur[1].Is("procedure")))
 				{
 					cur.Add(t); continue;
 				}
@@ -127,11 +118,10 @@ namespace SqlServerStandIn
 			string first = cur[0].Lower, w = t.Lower;
 			Tok prev = cur[cur.Count - 1];
 			if (prev.Is("on") || prev.Is("for")) return false;
-			if (w == "select") return !(first == "insert" || first == "create" || first == "alter" || prev.Is("union") || prev.Is("all") || prev.Is("except") || prev.Is("intersect"));
+			if (w == "select") return !(first == "insert" || first == "create" || prev.Is("union") || prev.Is("all") || prev.Is("except") || prev.Is("intersect"));
 			if (w == "set") return first != "update";
 			if (w == "exec" || w == "execute") return first != "insert";
-			if (w == "drop" || w == "create") return first != "alter";
-			if (w == "delete" || w == "update" || w == "insert") return !(first == "create" || first == "alter");
+			if (w == "delete" || w == "update" || w == "insert") return first != "create";
 			return true;
 		}
 
@@ -153,7 +143,7 @@ namespace SqlServerStandIn
 		static List<Tok> Parse(string s) { List<Tok> l = Tokenize(s); foreach (Tok t in l) t.Sp = true; return l; }
 
 		/// Rewrites one statement's tokens from T-SQL to SQLite.
-		public static string ToSqlite(List<Tok> src, string db)
+		public static string ToSqlite(List<Tok> src)
 		{
 			List<Tok> o = new List<Tok>();
 			bool createTable = src.Count > 1 && src[0].Is("create") && src[1].Is("table");
@@ -170,28 +160,10 @@ namespace SqlServerStandIn
 				if (t.K == TK.Var && t.T.StartsWith("@@"))
 				{
 					string v = t.T.ToLowerInvariant();
-					string r = v == "@@identity" ? "last_insert_rowid()" : v == "@@rowcount" ? "changes()" : v == "@@version" ? Quote(SqlServerHost.Version) : v == "@@trancount" ? "0" : "NULL";
+					string r = v == "@@identity" ? "last_insert_rowid()" : v == "@@version" ? Quote(SqlServerHost.Version) : "NULL";
 					Add(o, r, t.Sp); continue;
 				}
-				if (t.K == TK.Word && call)
-				{
-					string w = t.Lower;
-					if (w == "getdate" || w == "current_timestamp") { Add(o, "strftime('%Y-%m-%d %H:%M:%f','now','localtime')", t.Sp); i += 2; continue; }
-					if (w == "db_name" && i + 2 < src.Count && src[i + 2].T == ")") { Add(o, Quote(db), t.Sp); i += 2; continue; }
-					if (w == "scope_identity") { Add(o, "last_insert_rowid()", t.Sp); i += 2; continue; }
-					if (w == "newid") { Add(o, "lower(hex(randomblob(4))||'-'||hex(randomblob(2))||'-'||hex(randomblob(2))||'-'||hex(randomblob(2))||'-'||hex(randomblob(6)))", t.Sp); i += 2; continue; }
-					if (w == "isnull") { Add(o, "ifnull", t.Sp); continue; }
-					if (w == "len" || w == "datalength") { Add(o, "length", t.Sp); continue; }
-					if (w == "getutcdate") { Add(o, "strftime('%Y-%m-%d %H:%M:%f','now')", t.Sp); i += 2; continue; }
-					if (w == "object_id" && i + 3 < src.Count && src[i + 2].K == TK.Str)
-					{
-						string name = src[i + 2].T;
-						int dot = name.LastIndexOf('.');
-						if (dot >= 0) name = name.Substring(dot + 1);
-						Add(o, "(select id from sysobjects where name = " + Quote(name.Trim('[', ']')) + ")", t.Sp);
-						i += 3; continue;
-					}
-				}
+				if (t.Is("getdate") && call) { Add(o, "strftime('%Y-%m-%d %H:%M:%f','now','localtime')", t.Sp); i += 2; continue; }
 				if (t.Is("top") && o.Count > 0 && (o[o.Count - 1].Is("select") || o[o.Count - 1].Is("distinct")) && next != null)
 				{
 					List<Tok> n = new List<Tok>();
@@ -212,11 +184,6 @@ namespace SqlServerStandIn
 					copy.RemoveRange(i, j - i);
 					src = copy; i--; continue;
 				}
-				if (t.Is("clustered") || t.Is("nonclustered")) continue;
-				if (t.Is("with") && next != null && next.T == "(" && i + 2 < src.Count && src[i + 2].Is("nolock")) { i += 3; continue; }
-				if (t.K == TK.Word && (t.Is("max")) && o.Count > 0 && o[o.Count - 1].T == "(" && next != null && next.T == ")") { Add(o, "2147483647", t.Sp); continue; }
-				if (createTable && (t.Is("on") || t.Is("textimage_on")) && next != null && next.T.ToLowerInvariant() == "primary") { i++; continue; }
-				if (t.Is("truncate") && next != null && next.Is("table")) { Add(o, "DELETE FROM", t.Sp); i++; continue; }
 				o.Add(t);
 			}
 			if (createTable) Identity(o);

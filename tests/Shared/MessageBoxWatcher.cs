@@ -17,12 +17,10 @@ namespace TestShared
         private readonly DateTime deadline;
         private Exception error;
 
-        public MessageBoxWatcher() : this(120) { }
-
-        /// <summary>After timeoutSeconds every open form is closed, so a test never hangs.</summary>
-        public MessageBoxWatcher(int timeoutSeconds)
+        /// <summary>After 120 seconds every open form is closed, so a test never hangs.</summary>
+        public MessageBoxWatcher()
         {
-            deadline = DateTime.Now.AddSeconds(timeoutSeconds);
+            deadline = DateTime.Now.AddSeconds(120);
             timer.Interval = 50;
             timer.Tick += Tick;
             timer.Start();

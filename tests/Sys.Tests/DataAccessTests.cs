@@ -19,9 +19,12 @@ public class DataAccessTests
 	public DataAccessTests(StandIns si)
 	{
 		this.si = si;
-		if (!bBook) si.CreateBook("SqlBook");
-		if (!bBook) si.Exec(si.Url, "SqlBook", "create table Goods (GoodsID varchar(20) primary key, Qty int)");
-		bBook = true;
+		if (!bBook)
+		{
+			si.CreateBook(si.Url, "SqlBook");
+			si.Exec(si.Url, "SqlBook", "create table Goods (GoodsID varchar(20) primary key, Qty int)");
+			bBook = true;
+		}
 		si.Exec(si.Url, "SqlBook", "delete from Goods; insert into Goods values ('G1', 5)");
 	}
 

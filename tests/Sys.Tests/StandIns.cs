@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Configuration;
 using System.Diagnostics;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using SqlServerStandIn;
 using Xunit;
@@ -52,12 +50,6 @@ public class StandIns : IDisposable
 		string url = "127.0.0.1:" + port;
 		sqlOf[url] = "127.0.0.1," + sqlPort;
 		return url;
-	}
-
-	/// <summary>Creates the account book on this site's server.</summary>
-	public void CreateBook(string name)
-	{
-		CreateBook(Url, name);
 	}
 
 	/// <summary>Creates the account book on the server at url (a database on its SQL Server stand-in).</summary>

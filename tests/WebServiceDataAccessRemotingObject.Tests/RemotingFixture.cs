@@ -1,8 +1,6 @@
 using System;
 using System.Diagnostics;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using BelmeRex.WebServiceDataAccessRemotingObject;
 using SqlServerStandIn;
 using Xunit;
@@ -15,7 +13,6 @@ using Xunit;
 public class RemotingFixture : IDisposable
 {
 	public const string Book = "Book1";
-	public string Url;
 	public DataAccess Data;
 	public User User;
 	SqlServerHost sql;
@@ -28,9 +25,8 @@ public class RemotingFixture : IDisposable
 		sql = new SqlServerHost(Path.Combine(strFolder, "sql"), sqlPort, "sa-pw");
 		sql.Start();
 		server = StandInServers.StartRemotingServer(port, Path.Combine(strFolder, "server"), sqlPort, "sa-pw");
-		Url = "127.0.0.1:" + port;
-		Data = new DataAccess(Url);
-		User = new User(Url);
+		Data = new DataAccess("127.0.0.1:" + port);
+		User = new User("127.0.0.1:" + port);
 		User.AddNewDatabaseName(Book, "测试账套");
 		Data.ExecSQL(Book, "create table Goods (GoodsID varchar(20) primary key, Name nvarchar(50), Qty int)");
 		Data.ExecNoTranSQL(Book, "create procedure AddQty @GoodsID varchar(20), @Qty int as update Goods set Qty = Qty + @Qty where GoodsID = @GoodsID");

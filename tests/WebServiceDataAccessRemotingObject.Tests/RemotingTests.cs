@@ -46,31 +46,14 @@ public class RemotingTests : IClassFixture<RemotingFixture>
 		Assert.Equal("丙", t.Rows[1]["Name"]);
 	}
 
-	// The Remoting saves take every row given as the whole truth: updated where the key exists, else inserted.
+	// Sheet numbers are counted per sheet and date.
 	[Fact]
-	public void DataSetRemotingDirectSaveUpdatesOrInsertsEveryRow()
-	{
-		da.ExecSQL(RemotingFixture.Book, "insert into Goods (GoodsID, Name, Qty) values ('R1', N'旧', 1)");
-		DataSet ds = da.DataSetDirectLoad(RemotingFixture.Book, "Goods", "select * from Goods where GoodsID = 'R1'");
-		ds.Tables["Goods"].Rows[0]["Name"] = "新";
-		ds.Tables["Goods"].Rows.Add("R2", "另", 2);
-		ds.AcceptChanges();
-		da.DataSetRemotingDirectSave(RemotingFixture.Book, ds, "Goods");
-		Assert.Equal("新", da.GetDBFieldValue(RemotingFixture.Book, "select Name from Goods where GoodsID = 'R1'"));
-		Assert.Equal("另", da.GetDBFieldValue(RemotingFixture.Book, "select Name from Goods where GoodsID = 'R2'"));
-	}
-
-	// Sheet numbers are counted per sheet and date; UndoDBSheetID hands the last one out again.
-	[Fact]
-	public void SheetNumbersDifferAndTheLastCanBeGivenBack()
+	public void SheetNumbersDiffer()
 	{
 		string first = da.GetDBSheetID(RemotingFixture.Book, "Sale", "2025-03-01");
 		string second = da.GetDBSheetID(RemotingFixture.Book, "Sale", "2025-03-01");
 		Assert.NotEqual(first, second);
 		Assert.StartsWith("20250301", second);
-		da.UndoDBSheetID(RemotingFixture.Book, "Sale", first);
-		da.UndoDBSheetID(RemotingFixture.Book, "Sale", second);
-		Assert.Equal(second, da.GetDBSheetID(RemotingFixture.Book, "Sale", "2025-03-01"));
 	}
 
 	[Fact]

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Data.SqlClient;
 using System.Drawing;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using System.Windows.Forms;
 using BelmeRex.XBackup;
 using C1.Win.C1TrueDBGrid;
@@ -27,10 +25,7 @@ namespace XBackup.Tests
 
         public Book()
         {
-            TcpListener l = new TcpListener(IPAddress.Loopback, 0);
-            l.Start();
-            int port = ((IPEndPoint)l.LocalEndpoint).Port;
-            l.Stop();
+            int port = StandInServers.FreePort();
             Host = "127.0.0.1," + port;
             Folder = Path.Combine(Path.GetTempPath(), "xbackup-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Folder);
@@ -63,11 +58,17 @@ namespace XBackup.Tests
             }
         }
 
+        private SqlConnection Open(string db)
+        {
+            SqlConnection c = new SqlConnection("data source=" + Host + ";database=" + db + ";user id=sa;pwd=" + Password + ";pooling=false");
+            c.Open();
+            return c;
+        }
+
         public void Exec(string db, string sql, params object[] values)
         {
-            using (SqlConnection c = new SqlConnection("data source=" + Host + ";database=" + db + ";user id=sa;pwd=" + Password + ";pooling=false"))
+            using (SqlConnection c = Open(db))
             {
-                c.Open();
                 SqlCommand cmd = new SqlCommand(sql, c);
                 for (int i = 0; i < values.Length; i++)
                     cmd.Parameters.AddWithValue("@p" + i, values[i]);
@@ -82,9 +83,8 @@ namespace XBackup.Tests
 
         public string Memos()
         {
-            using (SqlConnection c = new SqlConnection("data source=" + Host + ";database=" + Name + ";user id=sa;pwd=" + Password + ";pooling=false"))
+            using (SqlConnection c = Open(Name))
             {
-                c.Open();
                 SqlDataReader r = new SqlCommand("select memo from Voucher order by id", c).ExecuteReader();
                 string s = "";
                 while (r.Read())

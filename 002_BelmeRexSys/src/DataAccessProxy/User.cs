@@ -14,10 +14,6 @@ namespace BelmeRex.DataAccessProxy
 		/// </summary>
 		private static string strCurrentUrl = "";
 
-		public User()
-		{
-		}
-
 		/// <summary>
 		/// 读取配置项，没有时为""
 		/// </summary>
@@ -26,14 +22,6 @@ namespace BelmeRex.DataAccessProxy
 			string strValue = ConfigurationManager.AppSettings[Key];
 			if (strValue == null) return "";
 			return strValue.Trim();
-		}
-
-		/// <summary>
-		/// 本地服务器地址(配置项ServerUrl)
-		/// </summary>
-		public static string ServerUrl
-		{
-			get { return GetSetting("ServerUrl"); }
 		}
 
 		/// <summary>
@@ -63,13 +51,13 @@ namespace BelmeRex.DataAccessProxy
 		}
 
 		/// <summary>
-		/// 当前连接的服务器实际地址
+		/// 当前连接的服务器实际地址，本地时为配置项ServerUrl
 		/// </summary>
 		internal static string ConnectUrl
 		{
 			get
 			{
-				if (strCurrentUrl == "") return ServerUrl;
+				if (strCurrentUrl == "") return GetSetting("ServerUrl");
 				return strCurrentUrl;
 			}
 		}

@@ -13,10 +13,6 @@ namespace BelmeRex.XForm
 		private DataSet dsData=null;
 		private string strMainTableName=null;
 
-		public XForm()
-		{
-		}
-
 		/// <summary>窗口名，表达式Forms["名称"]按此查找；未设时取控件名Name
 		/// </summary>
 		public string FormName

@@ -858,8 +858,7 @@ namespace BelmeRex.XForm
 		/// <returns>1成功；0出错；-1未找到，但可继续调用</returns>
 		private int InvokeMember(object obj, Type t, string Name, ArrayList Param, BelmeRexYaccStackElement seBY, string Tip)
 		{
-			string[] split = Name.Split('.');
-			string strMemberName = Param == null ? split[split.Length-1] : XC.GetLastName(Name);
+			string strMemberName = XC.GetLastName(Name);
 			MethodInfo mi;
 			object[] a = null;
 			try

@@ -7,24 +7,20 @@ namespace BelmeRex.XSheet
 	using System.Xml;
 	using BelmeRex.XForm;
 
-	/// <summary>表的属性：标题、装载SQL、是否装载、本地、转换来源表、类型（Sheet/单据/UF8/Document/Doc/档案）、
+	/// <summary>表的属性：装载SQL、是否装载、转换来源表、类型（Sheet/单据/UF8/Document/Doc/档案）、
 	/// 是否显示装载SQL
 	/// </summary>
 	public struct TablePropertyStruct
 	{
-		public string Caption;
 		public string SQL;
 		public bool Load;
-		public string Local;
 		public string From;
 		public string Type;
 		public bool SQLDebug;
-		public TablePropertyStruct(string caption,string sql,bool load,string local,string from,string type,bool sqldebug)
+		public TablePropertyStruct(string sql,bool load,string from,string type,bool sqldebug)
 		{
-			Caption=caption;
 			SQL=sql;
 			Load=load;
-			Local=local;
 			From=from;
 			Type=type;
 			SQLDebug=sqldebug;
@@ -47,7 +43,7 @@ namespace BelmeRex.XSheet
 	/// <summary>单据：数据集的架构来自xsd文件，其余来自单据定义xml文件，格式如下（属性都可省略）：
 	/// <code>
 	/// &lt;Sheet MainTable="主表名"&gt;
-	///   &lt;Table Name="表名" Caption="标题" Load="true" Local="" From="转换来源表" Type="Sheet" SQLDebug="false"&gt;
+	///   &lt;Table Name="表名" Load="true" From="转换来源表" Type="Sheet" SQLDebug="false"&gt;
 	///     &lt;SQL&gt;装载SQL，可含{...[表达式]...}，按父窗口求值（XFormYaccClass.RegexSql）&lt;/SQL&gt;
 	///     &lt;Column Name="列名" From="转换表达式" Expression="列表达式"/&gt;
 	///   &lt;/Table&gt;
@@ -132,8 +128,8 @@ namespace BelmeRex.XSheet
 			{
 				string strTable=Attribute(t,"Name");
 				XmlNode sql=t.SelectSingleNode("SQL");
-				htTableProperties[strTable]=new TablePropertyStruct(Attribute(t,"Caption"),sql==null?null:sql.InnerText,
-					IsTrue(Attribute(t,"Load")),Attribute(t,"Local"),Attribute(t,"From"),Attribute(t,"Type"),IsTrue(Attribute(t,"SQLDebug")));
+				htTableProperties[strTable]=new TablePropertyStruct(sql==null?null:sql.InnerText,
+					IsTrue(Attribute(t,"Load")),Attribute(t,"From"),Attribute(t,"Type"),IsTrue(Attribute(t,"SQLDebug")));
 				alTables.Add(strTable);
 
 				ArrayList alFrom=new ArrayList();
