@@ -160,6 +160,7 @@ namespace BelmeRex.XBackup
 			// Backup
 			// 
 			this.AutoScaleBaseSize = new System.Drawing.Size(6, 14);
+			this.Text = "数据库备份设置";
 			this.ClientSize = new System.Drawing.Size(442, 183);
 			this.ControlBox = false;
 			this.Controls.Add(this.label2);
@@ -172,7 +173,6 @@ namespace BelmeRex.XBackup
 			this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedSingle;
 			this.Name = "Backup";
 			this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
-			this.Text = "数据库备份设置";
 			this.groupBox1.ResumeLayout(false);
 			this.ResumeLayout(false);
 

@@ -243,6 +243,7 @@ namespace BelmeRex.XBackup
             // RestoreDataBase
             // 
             this.AutoScaleBaseSize = new System.Drawing.Size(6, 14);
+            this.Text = "数据库恢复设置";
             this.ClientSize = new System.Drawing.Size(634, 415);
             this.ControlBox = false;
             this.Controls.Add(this.label2);
@@ -256,7 +257,6 @@ namespace BelmeRex.XBackup
             this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedSingle;
             this.Name = "RestoreDataBase";
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
-            this.Text = "数据库恢复设置";
             this.Load += new System.EventHandler(this.Form1_Load);
             ((System.ComponentModel.ISupportInitialize)(this.File_C1Grid)).EndInit();
             this.File_Panel.ResumeLayout(false);
@@ -413,14 +413,11 @@ namespace BelmeRex.XBackup
 							// Walks back from the chosen log, marking each row, until it reaches
 							// an incremental, which is also marked.
 							int k = rowNumber;
-							while (true)
+							while (k > 0)
 							{
 								
 								File_dv[k]["IsRestore"] = true;
 								k--;
-								// If no incremental lies between the chosen log and the full
-								// backup, k reaches -1 and the indexer throws; the catch below
-								// shows the message.
 								if (File_dv[k]["MyType"].ToString() == "增量备份")
 								{
 									File_dv[k]["IsRestore"] = true;

@@ -64,13 +64,13 @@ namespace BelmeRex.XBackup
             // Wait
             // 
             this.AutoScaleBaseSize = new System.Drawing.Size(6, 14);
+            this.Text = "数据恢复";
             this.ClientSize = new System.Drawing.Size(520, 47);
             this.ControlBox = false;
             this.Controls.Add(this.label1);
             this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedSingle;
             this.Name = "Wait";
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
-            this.Text = "数据恢复";
             this.ResumeLayout(false);
 
 		}

@@ -25,6 +25,9 @@ namespace XBackup.Tests
 
         public Book()
         {
+            // Mono scales a form with AutoScaleBaseSize to its own default font; off, so the
+            // dialogs' client sizes can be compared with what InitializeComponent sets.
+            Environment.SetEnvironmentVariable("MONO_MWF_SCALING", "disable");
             int port = StandInServers.FreePort();
             Host = "127.0.0.1," + port;
             Folder = Path.Combine(Path.GetTempPath(), "xbackup-" + Guid.NewGuid().ToString("N"));
@@ -47,6 +50,7 @@ namespace XBackup.Tests
             {
                 w.When(f => f is Backup, f =>
                 {
+                    Assert.Equal(new Size(442, 183), f.ClientSize);
                     MessageBoxWatcher.Find<TextBox>(f, "txtPath").Text = Folder;
                     MessageBoxWatcher.Find<RadioButton>(f, kind).Checked = true;
                     MessageBoxWatcher.Find<Button>(f, "btnOK").PerformClick();
@@ -116,6 +120,12 @@ namespace XBackup.Tests
             {
                 w.When(f => f is RestoreDataBase, f =>
                 {
+                    Assert.Equal(new Size(634, 415), f.ClientSize);
+                    using (Wait wait = new Wait())
+                    {
+                        wait.Show();
+                        Assert.Equal(new Size(520, 47), wait.ClientSize);
+                    }
                     act(f);
                     if (f.DialogResult == DialogResult.None)
                         MessageBoxWatcher.Find<Button>(f, "btnCancel").PerformClick();
@@ -192,6 +202,23 @@ namespace XBackup.Tests
             Assert.Equal("True,False,True,True", ticked);
             Assert.Equal(new[] { "账套：(XBook)测试账套恢复完成" }, texts);
             Assert.Equal("abcde", book.Memos());
+        }
+
+        [Fact]
+        public void TickingALogRightAfterItsFullTicksBothAndRestoresTheLog()
+        {
+            string ticked = null;
+            List<string> texts = Restore(f =>
+            {
+                MessageBoxWatcher.Find<RadioButton>(f, "File_Enable").Checked = true;
+                C1TrueDBGrid g = Grid(f, "File_C1Grid");
+                Tick(g, 1);
+                ticked = Column(g, "还原");
+                MessageBoxWatcher.Find<Button>(f, "btnOK").PerformClick();
+            });
+            Assert.Equal("True,True,False,False", ticked);
+            Assert.Equal(new[] { "账套：(XBook)测试账套恢复完成" }, texts);
+            Assert.Equal("abc", book.Memos());
         }
 
         [Fact]
