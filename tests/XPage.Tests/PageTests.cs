@@ -104,6 +104,17 @@ namespace XPageTests
 		}
 
 		[Fact]
+		public void BareNamesReadThePagesOwnProperties()
+		{
+			OrderPage page = Pages();
+			Assert.Equal("Main", BelmeRexYaccClass.Parse("PageName", page));
+			Assert.Equal("Orders!", BelmeRexYaccClass.Parse("MainTableName + '!'", page));
+			Exception e = Assert.ThrowsAny<Exception>(() => BelmeRexYaccClass.Parse("Missing", page));
+			Assert.Contains("在Form中，找不到公共(pubic)属性：Missing", e.Message);
+			Assert.Contains("在文件FuncInfo.Txt中没有定义属性", e.Message);
+		}
+
+		[Fact]
 		public void MethodsAndPropertiesAreCalledInAssembliesNamedInBracesOrInFuncInfo()
 		{
 			Assert.Equal(42m, BelmeRexYaccClass.Parse("{XPage.Tests}Calc.Twice(21)"));

@@ -74,6 +74,7 @@ namespace BelmeRex.XPage
 			"20 expr -> expr != expr",
 			"21 expr -> object",
 			"22 expr -> property",
+			"22 expr -> simple",		// 不带点的单个标识符：页面自己的公共属性
 			"23 expr -> function",
 			"24 expr -> GetProperty ( expr , expr , expr )",
 			"25 expr -> SetProperty ( expr , expr , expr , expr )",
