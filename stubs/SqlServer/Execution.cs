@@ -79,6 +79,12 @@ namespace SqlServerStandIn
 			}
 			else if (w0 == "create" && w1 == "database") Conn(Name(st, 2), true);
 			else if (w0 == "create" && (w1 == "proc" || w1 == "procedure")) CreateProc(st, src);
+			else if (w0 == "create" && w1 == "table")
+			{
+				Query(w, st, vars, done);
+				DateTriggers(Name(st, 2));
+				return true;
+			}
 			else if (w0 == "backup") Backup(st, vars);
 			else if (w0 == "restore") Restore(st, vars);
 			else if (w0 == "exec" || w0 == "execute") Exec(w, st, vars);
@@ -117,7 +123,7 @@ namespace SqlServerStandIn
 			return cmd;
 		}
 
-		static object ToSqlite(object v)
+		internal static object ToSqlite(object v)
 		{
 			if (v == null || v is DBNull) return DBNull.Value;
 			if (v is bool) return (bool)v ? 1L : 0L;
@@ -146,16 +152,51 @@ namespace SqlServerStandIn
 			using (SqliteCommand cmd = Command(st, vars, Translator.ToSqlite(st)))
 			using (SqliteDataReader r = cmd.ExecuteReader())
 			{
-				if (r.FieldCount > 0) { w.Done(done, TdsWriter.Count, 0xC1, Rows(w, r)); return; }
+				if (r.FieldCount > 0) { w.Done(done, TdsWriter.Count, 0xC1, Rows(w, r, TextCasts(st))); return; }
 				int n = r.RecordsAffected;
 				if (cmdCode >= 0xC3) w.Done(done, TdsWriter.Count, cmdCode, n < 0 ? 0 : n); else w.Done(done, 0, 0, 0);
 			}
 		}
 
+		static string Q(string name) { return "\"" + name.Replace("\"", "\"\"") + "\""; }
+
+		/// A value written into a datetime or smalldatetime column is stored as a date: triggers after INSERT and
+		/// UPDATE put it in the ISO text of ToSqlite (Storage.DateFunction); the column's collation compares dates.
+		void DateTriggers(string table)
+		{
+			string set = "";
+			using (SqliteCommand cmd = new SqliteCommand("SELECT name FROM pragma_table_info(@t) WHERE type LIKE '%datetime%'", Conn(m_Db)))
+			{
+				cmd.Parameters.Add(new SqliteParameter("@t", table));
+				using (SqliteDataReader r = cmd.ExecuteReader())
+					while (r.Read()) set += (set == "" ? "" : ", ") + Q(r.GetString(0)) + " = __date(" + Q(r.GetString(0)) + ")";
+			}
+			if (set == "") return;
+			foreach (string e in new string[] { "INSERT", "UPDATE" })
+				Sqlite("CREATE TRIGGER " + Q("__date_" + e + "_" + table) + " AFTER " + e + " ON " + Q(table) + " BEGIN UPDATE " + Q(table) + " SET " + set + " WHERE rowid = new.rowid; END");
+		}
+
+		/// Which items of a SELECT's list are CAST(... AS a character type): those are text, whatever they hold.
+		static List<bool> TextCasts(List<Tok> st)
+		{
+			List<bool> text = new List<bool>();
+			int depth = 0, start = 1;
+			string type = "";
+			for (int i = 1; st[0].Is("select") && i < st.Count && !(depth == 0 && st[i].Is("from")); i++)
+			{
+				if (st[i].T == "(") depth++;
+				else if (st[i].T == ")") depth--;
+				else if (depth == 0 && st[i].T == ",") { text.Add(type.Contains("char") || type.Contains("text")); type = ""; start = i + 1; }
+				else if (depth == 1 && st[i].Is("as") && st[start].Is("cast") && i + 1 < st.Count) type = st[i + 1].Lower;
+			}
+			text.Add(type.Contains("char") || type.Contains("text"));
+			return text;
+		}
+
 		static readonly Regex DateText = new Regex(@"^\d{4}-\d\d-\d\d( \d\d:\d\d(:\d\d(\.\d+)?)?)?$");
 
 		/// Sends one result set: the TDS type of each column comes from its declared SQLite type and its values.
-		long Rows(TdsWriter w, SqliteDataReader r)
+		long Rows(TdsWriter w, SqliteDataReader r, List<bool> text)
 		{
 			int n = r.FieldCount;
 			List<object[]> rows = new List<object[]>();
@@ -175,7 +216,7 @@ namespace SqlServerStandIn
 			{
 				string decl = (r.GetDataTypeName(i) ?? "").ToLowerInvariant();
 				names.Add(r.GetName(i));
-				types.Add(Column(decl, r.GetFieldType(i), rows, i));
+				types.Add(Column(decl, r.GetFieldType(i), rows, i, i < text.Count && text[i]));
 			}
 			w.ColMetadata(types, names);
 			foreach (object[] row in rows)
@@ -186,7 +227,7 @@ namespace SqlServerStandIn
 			return rows.Count;
 		}
 
-		static ColType Column(string decl, Type field, List<object[]> rows, int i)
+		static ColType Column(string decl, Type field, List<object[]> rows, int i, bool text)
 		{
 			Type t = null;
 			bool mixed = false, numeric = true, big = decl.Contains("text") || decl.Contains("image");
@@ -204,7 +245,7 @@ namespace SqlServerStandIn
 			if (mixed) t = numeric ? typeof(double) : typeof(string);
 			if (t == null) t = decl == "" ? typeof(int) : field != typeof(object) ? field : decl.Contains("date") || decl.Contains("time") ? typeof(DateTime) : decl.Contains("money") ? typeof(decimal) : typeof(string);
 			if (t == typeof(object)) t = typeof(string);
-			if (t == typeof(string) && (decl.Contains("date") || decl.Contains("time") || (decl == "" && rows.Count > 0)))
+			if (t == typeof(string) && (decl.Contains("date") || decl.Contains("time") || (decl == "" && rows.Count > 0 && !text)))
 			{
 				bool dates = true;
 				foreach (object[] row in rows)

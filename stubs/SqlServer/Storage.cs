@@ -2,6 +2,7 @@
 // (a zip holding one copy of the database per backup position).
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.IO.Compression;
 using Mono.Data.Sqlite;
@@ -28,7 +29,38 @@ namespace SqlServerStandIn
 			"CREATE TABLE IF NOT EXISTS backupmediafamily(media_set_id INTEGER PRIMARY KEY AUTOINCREMENT, family_sequence_number int," +
 			" physical_device_name nvarchar(260));";
 
+		static Storage()
+		{
+			SqliteFunction.RegisterFunction(typeof(DateFunction));
+			SqliteFunction.RegisterFunction(typeof(DateCollation));
+		}
+
 		public Storage(string dir) { m_Dir = Path.GetFullPath(NormPath(dir)); }
+
+		/// __date(v): a date text, in any form DateTime.Parse reads with the invariant culture, as ToSqlite's ISO text;
+		/// other values as they are.
+		[SqliteFunction(Name = "__date", Arguments = 1, FuncType = FunctionType.Scalar)]
+		internal class DateFunction : SqliteFunction
+		{
+			public override object Invoke(object[] args)
+			{
+				DateTime d;
+				return args[0] is string && DateFunction.Parse((string)args[0], out d) ? Session.ToSqlite(d) : args[0];
+			}
+
+			internal static bool Parse(string s, out DateTime d) { return DateTime.TryParse(s, CultureInfo.InvariantCulture, DateTimeStyles.None, out d); }
+		}
+
+		/// Collation of datetime columns: two date texts compare as dates, anything else as text.
+		[SqliteFunction(Name = "__date", FuncType = FunctionType.Collation)]
+		internal class DateCollation : SqliteFunction
+		{
+			public override int Compare(string a, string b)
+			{
+				DateTime x, y;
+				return DateFunction.Parse(a, out x) && DateFunction.Parse(b, out y) ? x.CompareTo(y) : string.CompareOrdinal(a, b);
+			}
+		}
 
 		/// Backslash paths (as the project writes them) work on Unix: '\' becomes '/', doubled separators collapse.
 		public static string NormPath(string p)

@@ -1,5 +1,5 @@
 // Stand-in for SQL Server: turns the T-SQL the project sends into SQLite statements (tokens, statement
-// splitting, TOP, [names], N'' strings, dbo., getdate(), @@IDENTITY/@@VERSION, identity columns).
+// splitting, TOP, [names], N'' strings, dbo., getdate(), @@IDENTITY/@@VERSION, identity columns, datetime columns).
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -185,6 +185,7 @@ namespace SqlServerStandIn
 					src = copy; i--; continue;
 				}
 				o.Add(t);
+				if (createTable && (t.Is("datetime") || t.Is("smalldatetime"))) Add(o, "COLLATE __date", true);
 			}
 			if (createTable) Identity(o);
 			return Emit(o);

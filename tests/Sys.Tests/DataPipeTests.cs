@@ -15,7 +15,7 @@ public class DataPipeTests
 	void BookA(string book)
 	{
 		InFolder.Book(si, si.Url, book, "进销存", "甲", "S1", 1);
-		si.Exec(si.Url, book, "insert into Orders values ('S2', 'C1', 5, ''); insert into OrdersDetail values (9, 'S2', N'纸', 1)");
+		si.Exec(si.Url, book, "insert into Orders values ('S2', 'C1', 5, '', '2024-03-06'); insert into OrdersDetail values (9, 'S2', N'纸', 1)");
 	}
 
 	[Fact]
@@ -80,6 +80,17 @@ public class DataPipeTests
 		Assert.Equal(5, Convert.ToInt32(InFolder.Value(a[1], "select sum(Qty) from OrdersDetail where SheetID = 'S1'")));
 		Assert.Equal("老客户", InFolder.Value(a[1], "select Name from Customer where CustomerID = 'C1'"));
 		Assert.Equal(0, Convert.ToInt32(InFolder.Value(a[1], "select count(*) from OrdersNote")));
+		DateFound(a[1], "S1");
+	}
+
+	/// <summary>The sheet's PDate reads back as the source's DateTime and a date-range query finds it; read through a
+	/// DataSet, as a single DateTime value does not pass Mono's SOAP formatter.</summary>
+	static void DateFound(string book, string sheet)
+	{
+		DataTable t = new BelmeRex.DataAccessProxy.DataAccess().DataSetDirectLoad("", book, "Orders",
+			"select PDate from Orders where SheetID = '" + sheet + "' and PDate >= '2024-03-01' and PDate < '2024-03-06'").Tables[0];
+		Assert.Equal(1, t.Rows.Count);
+		Assert.Equal(new DateTime(2024, 3, 5), t.Rows[0]["PDate"]);
 	}
 
 	[Fact]
@@ -98,6 +109,7 @@ public class DataPipeTests
 		Assert.Equal("数据导入完成，在账套OneB中导入的订单单据号为：" + id, texts);
 		Assert.Equal(100.5m, Convert.ToDecimal(InFolder.Value(a[1], "select Amount from Orders where SheetID = '" + id + "'")));
 		Assert.Equal(2, Convert.ToInt32(InFolder.Value(a[1], "select count(*) from OrdersDetail where SheetID = '" + id + "'")));
+		DateFound(a[1], id);
 		Assert.Equal("张三", InFolder.Value(a[1], "select Name from Customer where CustomerID = 'C1'"));
 	}
 }

@@ -23,7 +23,7 @@ public class ExchangeTests
 	public void ExchangeToFileThenFileToExchangeMovesTheSelectedSheets()
 	{
 		InFolder.Book(si, si.Url, "ZipA", "进销存", "甲", "S1", 1);
-		si.Exec(si.Url, "ZipA", "insert into Orders values ('S2', 'C1', 5, ''); insert into OrdersDetail values (9, 'S2', N'纸', 1)");
+		si.Exec(si.Url, "ZipA", "insert into Orders values ('S2', 'C1', 5, '', '2024-03-06'); insert into OrdersDetail values (9, 'S2', N'纸', 1)");
 		InFolder.Book(si, si.Url, "ZipB", "进销存", "乙", null, 0);
 		InFolder.Run(si, "", "ExchangeTests.Zip", "ZipA", "ZipB");
 	}

@@ -78,14 +78,14 @@ public static class InFolder
 		si.CreateBook(url, book);
 		string sql = "create table Version (ID int primary key, Version varchar(20), VersionName nvarchar(50), DomainName nvarchar(50));"
 			+ "create table Customer (CustomerID varchar(20) primary key, Name nvarchar(50));"
-			+ "create table Orders (SheetID varchar(20) primary key, CustomerID varchar(20), Amount decimal(18,2), Remark nvarchar(50));"
+			+ "create table Orders (SheetID varchar(20) primary key, CustomerID varchar(20), Amount decimal(18,2), Remark nvarchar(50), PDate datetime);"
 			+ "create table OrdersDetail (DetailID int identity(1,1) primary key, SheetID varchar(20), Goods nvarchar(50), Qty int);"
 			+ "create table OrdersNote (NoteID int primary key, SheetID varchar(20), Note nvarchar(50));"
 			+ "create table Delivery (DeliveryID varchar(20) primary key, CustomerID varchar(20), Total decimal(18,2));"
 			+ "create table DeliveryDetail (LineID uniqueidentifier primary key, DeliveryID varchar(20), Goods nvarchar(50), Qty int);"
 			+ "insert into Version values (1, '1.0', N'" + versionName + "', N'" + domain + "');";
 		if (sheet != null)
-			sql += string.Format("insert into Customer values ('C1', N'张三');insert into Orders values ('{0}', 'C1', 100.50, N'急');"
+			sql += string.Format("insert into Customer values ('C1', N'张三');insert into Orders values ('{0}', 'C1', 100.50, N'急', '2024-03-05');"
 				+ "insert into OrdersDetail (DetailID, SheetID, Goods, Qty) values ({1}, '{0}', N'笔', 2);"
 				+ "insert into OrdersDetail (DetailID, SheetID, Goods, Qty) values ({2}, '{0}', N'墨', 3);"
 				+ "insert into OrdersNote values ({1}, '{0}', N'备注');", sheet, detailID, detailID + 1);
@@ -105,7 +105,7 @@ public static class InFolder
 		}
 		else
 		{
-			Table(ds, "Orders", "SheetID", "CustomerID", "Amount:Decimal", "Remark");
+			Table(ds, "Orders", "SheetID", "CustomerID", "Amount:Decimal", "Remark", "PDate:DateTime");
 			Table(ds, "OrdersDetail", "DetailID:Int32", "SheetID", "Goods", "Qty:Int32");
 			Relate(ds, "Orders", "OrdersDetail", "SheetID");
 			if (withAll)

@@ -18,7 +18,7 @@ public class SheetTests
 	public void SheetToSheetSavesANewSheetAndSheetToCurrSheetFillsAnOpenOne()
 	{
 		InFolder.Book(si, si.Url, "Sheet", "进销存", "甲", "S1", 1);
-		si.Exec(si.Url, "Sheet", "insert into Orders values ('S2', 'C1', 5, ''); insert into OrdersDetail values (9, 'S2', N'纸', 1)");
+		si.Exec(si.Url, "Sheet", "insert into Orders values ('S2', 'C1', 5, '', '2024-03-06'); insert into OrdersDetail values (9, 'S2', N'纸', 1)");
 		InFolder.Run(si, "", "SheetTests.Convert", "Sheet");
 	}
 
