@@ -29,12 +29,6 @@ namespace SqlServerStandIn
 			"CREATE TABLE IF NOT EXISTS backupmediafamily(media_set_id INTEGER PRIMARY KEY AUTOINCREMENT, family_sequence_number int," +
 			" physical_device_name nvarchar(260));";
 
-		static Storage()
-		{
-			SqliteFunction.RegisterFunction(typeof(DateFunction));
-			SqliteFunction.RegisterFunction(typeof(DateCollation));
-		}
-
 		public Storage(string dir) { m_Dir = Path.GetFullPath(NormPath(dir)); }
 
 		/// __date(v): a date text, in any form DateTime.Parse reads with the invariant culture, as ToSqlite's ISO text;
