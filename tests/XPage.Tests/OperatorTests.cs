@@ -24,6 +24,19 @@ namespace XPageTests
 		}
 
 		[Fact]
+		public void BooleansAreEqualByValue()
+		{
+			Assert.Equal(true, P("true=true"));
+			Assert.Equal(false, P("false!=false"));
+		}
+
+		[Fact]
+		public void AOneCharacterExpressionHasItsValue()
+		{
+			Assert.Equal(5m, P("5"));
+		}
+
+		[Fact]
 		public void DatesMoveByTimeSpans()
 		{
 			Assert.Equal(new DateTime(2004, 2, 29), P("2004-01-31+1M"));

@@ -104,6 +104,12 @@ namespace XPageTests
 		}
 
 		[Fact]
+		public void APropertyOfAnUnknownFormIsNull()
+		{
+			Assert.Null(BelmeRexYaccClass.Parse("Forms['Nope'].PageName", Pages()));
+		}
+
+		[Fact]
 		public void BareNamesReadThePagesOwnProperties()
 		{
 			OrderPage page = Pages();
@@ -147,6 +153,24 @@ namespace XPageTests
 				BelmeRexYaccClass.RegexSql("select * from t where 1=1 {and a='[!All.Text]'}", page));
 			Assert.Equal("select * from t where 1=1 and q=10",
 				BelmeRexYaccClass.RegexSql("select * from t where 1=1 {and q=[10|!All.Text]}", page));
+		}
+
+		[Fact]
+		public void RegexSqlKeepsAQuoteOfTheValueInsideTheLiteral()
+		{
+			OrderPage page = Pages();
+			((TextBox)page.FindControl("Box")).Text = "O'Neil";
+			Assert.Equal("select * from t where a='O''Neil'", BelmeRexYaccClass.RegexSql("select * from t where {a='[!Box.Text]'}", page));
+		}
+
+		[Fact]
+		public void RegexSqlFillsEachPlaceholderOfAPart()
+		{
+			OrderPage page = Pages();
+			Assert.Equal("select * from t where a='hello' and b='Main'",
+				BelmeRexYaccClass.RegexSql("select * from t where {a='[!Box.Text]' and b='[Me.PageName]'}", page));
+			Assert.Equal("select * from t where 1=1 ",
+				BelmeRexYaccClass.RegexSql("select * from t where 1=1 {and a='[!Box.Text]' and b='[!Empty.Text]'}", page));
 		}
 	}
 }

@@ -26,9 +26,12 @@ namespace BelmeRex.XForm
 				return null;
 
 			Regex r = new Regex("{[^{}]*}");
-			Regex r1 = new Regex(@"\[[^\?]*\]");
+			// [表达式]：方括号成对配平，表达式中可含Cols['列名']之类的方括号
+			Regex r1 = new Regex(@"\[(?>[^\[\]\?]|\[(?<n>)|\](?<-n>))*(?(n)(?!))\]");
 			for(Match m = r.Match(Sql);m.Success;m = m.NextMatch())
 			{
+				// 段的当前文本：逐个换入值（单引号双写，值留在SQL的字符串常量内），有值为空时整段去掉
+				string sSeg = m.Value;
 				for(Match m1 = r1.Match(m.Value);m1.Success;m1 = m1.NextMatch())
 				{
 					string[] x = m1.Value.Substring(1, m1.Value.Length - 2).Split('|');
@@ -40,15 +43,15 @@ namespace BelmeRex.XForm
 						string sTemp = objRval.ToString().Trim();
 						if(sTemp != "(全部)" && sTemp != "全部" && sTemp != "" && sTemp.ToLower() != "all" && sTemp != "%")
 						{
-							Sql = Sql.Replace(m1.Value,objRval.ToString());
+							Sql = Sql.Replace(sSeg, sSeg = sSeg.Replace(m1.Value,objRval.ToString().Replace("'","''")));
 							continue;
 						}
 					}
 					objRval = TryParse(strE1o2,bf);
 					if(objRval == null)
-						Sql = Sql.Replace(m.Value, "");
+						Sql = Sql.Replace(sSeg, "");
 					else
-						Sql = Sql.Replace(m1.Value,objRval.ToString());
+						Sql = Sql.Replace(sSeg, sSeg = sSeg.Replace(m1.Value,objRval.ToString().Replace("'","''")));
 				}
 			}
 			return Sql.Replace("{","").Replace("}","");
@@ -107,7 +110,7 @@ namespace BelmeRex.XForm
 			foreach (string str1 in strExpr.Split(';'))
 			{
 				strExpr = str1.Trim();
-				if (strExpr.Length <= 1) 	continue;
+				if (strExpr.Length < 1) 	continue;
 				strExpr += ";";
 
 				objRval = null;
@@ -693,8 +696,9 @@ namespace BelmeRex.XForm
 				object objRval = ((DataRowView)cm.Current).Row[Convert.ToString(E(kProp).Value)];
 				return objRval is DBNull ? null : objRval;
 			}
-			catch
+			catch (Exception e)
 			{
+				Fail("取" + f.FormName + "的列" + E(kProp).Value + "时出错：" + e.Message);
 				return null;
 			}
 		}

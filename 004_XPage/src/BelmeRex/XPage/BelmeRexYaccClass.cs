@@ -24,9 +24,12 @@ namespace BelmeRex.XPage
 				return null;
 
 			Regex r = new Regex("{[^{}]*}");
-			Regex r1 = new Regex(@"\[[^\?]*\]");
+			// [表达式]：方括号成对配平，表达式中可含Cols['列名']之类的方括号
+			Regex r1 = new Regex(@"\[(?>[^\[\]\?]|\[(?<n>)|\](?<-n>))*(?(n)(?!))\]");
 			for(Match m = r.Match(Sql);m.Success;m = m.NextMatch())
 			{				
+				// 段的当前文本：逐个换入值（单引号双写，值留在SQL的字符串常量内），有值为空时整段去掉
+				string sSeg = m.Value;
 				for(Match m1 = r1.Match(m.Value);m1.Success;m1 = m1.NextMatch())
 				{
 					string strE2,strE1o2;
@@ -71,16 +74,16 @@ namespace BelmeRex.XPage
 							}
 							if(objRval == null)
 							{
-								Sql = Sql.Replace(m.Value, "");
+								Sql = Sql.Replace(sSeg, "");
 							}
 							else
 							{
-								Sql = Sql.Replace(m1.Value,objRval.ToString());
+								Sql = Sql.Replace(sSeg, sSeg = sSeg.Replace(m1.Value,objRval.ToString().Replace("'","''")));
 							} 
 						}
 						else
 						{
-							Sql = Sql.Replace(m1.Value,objRval.ToString());
+							Sql = Sql.Replace(sSeg, sSeg = sSeg.Replace(m1.Value,objRval.ToString().Replace("'","''")));
 						}
 					}
 					else
@@ -96,11 +99,11 @@ namespace BelmeRex.XPage
 
 						if (objRval == null)
 						{
-							Sql = Sql.Replace(m.Value, "");
+							Sql = Sql.Replace(sSeg, "");
 						}					
 						else
 						{
-							Sql = Sql.Replace(m1.Value,objRval.ToString());
+							Sql = Sql.Replace(sSeg, sSeg = sSeg.Replace(m1.Value,objRval.ToString().Replace("'","''")));
 						}
 					}
 				}
@@ -144,7 +147,7 @@ namespace BelmeRex.XPage
 			foreach (string str1 in strExpr.Split(';'))
 			{
 				strExpr = str1.Trim();
-				if (strExpr.Length <= 1) 	continue;
+				if (strExpr.Length < 1) 	continue;
 				if (strExpr[strExpr.Length-1] != ';') strExpr += ";";
 
 				objRval = null;
@@ -213,7 +216,7 @@ namespace BelmeRex.XPage
 			foreach (string str1 in strExpr.Split(';'))
 			{
 				strExpr = str1.Trim();
-				if (strExpr.Length <= 1) 	continue;
+				if (strExpr.Length < 1) 	continue;
 				if (strExpr[strExpr.Length-1] != ';') strExpr += ";";
 
 				objRval = null;
@@ -285,7 +288,7 @@ namespace BelmeRex.XPage
 			foreach (string str1 in strExpr.Split(';'))
 			{
 				strExpr = str1.Trim();
-				if (strExpr.Length <= 1) 	continue;
+				if (strExpr.Length < 1) 	continue;
 				if (strExpr[strExpr.Length-1] != ';') strExpr += ";";
 
 				objRval = null;
@@ -356,7 +359,7 @@ namespace BelmeRex.XPage
 			foreach (string str1 in strExpr.Split(';'))
 			{
 				strExpr = str1.Trim();
-				if (strExpr.Length <= 1) 	continue;
+				if (strExpr.Length < 1) 	continue;
 				if (strExpr[strExpr.Length-1] != ';') strExpr += ";";
 
 				objRval = null;
@@ -436,7 +439,7 @@ namespace BelmeRex.XPage
 			foreach (string str1 in strExpr.Split(';'))
 			{
 				strExpr = str1.Trim();
-				if (strExpr.Length <= 1) 	continue;
+				if (strExpr.Length < 1) 	continue;
 				if (strExpr[strExpr.Length-1] != ';') strExpr += ";";
 
 				objRval = null;
@@ -1045,23 +1048,26 @@ namespace BelmeRex.XPage
 
 		private object TypeConvert(Type Typ,object obj)
 		{
-			if (Registry.Entries == null)
+			lock (typeof(Registry))
 			{
-				Registry.Entries = new Hashtable(30,(float)0.5);
-				Registry.Entries.Add("System.Byte",0);
-				Registry.Entries.Add("System.SByte",1);
-				Registry.Entries.Add("System.Int16",2);
-				Registry.Entries.Add("System.Int32",3);
-				Registry.Entries.Add("System.Int64",4);
-				Registry.Entries.Add("System.UInt16",5);
-				Registry.Entries.Add("System.UInt32",6);
-				Registry.Entries.Add("System.UInt64",7);
-				Registry.Entries.Add("System.decimal",8);
-				Registry.Entries.Add("System.Single",9);	
-				Registry.Entries.Add("System.Double",10);	
-				Registry.Entries.Add("System.Boolean",11);	
-				Registry.Entries.Add("System.String",12);	
-				Registry.Entries.Add("System.DateTime",13);	
+				if (Registry.Entries == null)
+				{
+					Registry.Entries = new Hashtable(30,(float)0.5);
+					Registry.Entries.Add("System.Byte",0);
+					Registry.Entries.Add("System.SByte",1);
+					Registry.Entries.Add("System.Int16",2);
+					Registry.Entries.Add("System.Int32",3);
+					Registry.Entries.Add("System.Int64",4);
+					Registry.Entries.Add("System.UInt16",5);
+					Registry.Entries.Add("System.UInt32",6);
+					Registry.Entries.Add("System.UInt64",7);
+					Registry.Entries.Add("System.decimal",8);
+					Registry.Entries.Add("System.Single",9);	
+					Registry.Entries.Add("System.Double",10);	
+					Registry.Entries.Add("System.Boolean",11);	
+					Registry.Entries.Add("System.String",12);	
+					Registry.Entries.Add("System.DateTime",13);	
+				}
 			}
 
 			if (obj == null)	
@@ -1166,9 +1172,12 @@ namespace BelmeRex.XPage
 			if (strFormName == null || strFormName == "")
 				return null;
 
+			if(MainForm == null)
+				return null;
+
 			if(MainForm.PageName == strFormName)
 				return MainForm;
-			else if(MainForm.ParentPage.PageName == strFormName)
+			else if(MainForm.ParentPage != null && MainForm.ParentPage.PageName == strFormName)
 				return (XPage)MainForm.ParentPage;				
 
 			return null;
@@ -1865,12 +1874,12 @@ namespace BelmeRex.XPage
 			{
 				if (op == "=")
 				{
-					if (se0.Value == se2.Value)	returnSE.Value = true;
+					if (se0.Value.Equals(se2.Value))	returnSE.Value = true;
 					else	returnSE.Value = false;
 				}
 				else
 				{
-					if (se0.Value != se2.Value)	returnSE.Value = true;
+					if (!se0.Value.Equals(se2.Value))	returnSE.Value = true;
 					else	returnSE.Value = false;
 				}					
 			}
@@ -2633,6 +2642,7 @@ namespace BelmeRex.XPage
 				return returnSE;
 			}
 			XPage tForm = GetForm((string)se2.Value);				
+			if (tForm == null)	return returnSE;
 
 			returnSE.Value = GetControlProperty(tForm,((Control)tForm).ID,strProp1);
 			return returnSE;
@@ -2805,6 +2815,7 @@ namespace BelmeRex.XPage
 			returnSE.setLexeme(new SSLexLexeme("Forms[" + strFromEnd + "].Count",le5.token()));
 
 			XPage bfForm = GetForm((string)se2.Value);				
+			if (bfForm == null)	return returnSE;
 			returnSE.Value = GetTableRecordCount(bfForm,bfForm.MainTableName);
 			return returnSE;
 		}
@@ -2930,7 +2941,7 @@ namespace BelmeRex.XPage
 			SSLexLexeme le3 = se3.lexeme();
 			string strControlName1 = ConvertToString(le1.lexeme());
 			string strPropName3 = ConvertToString(le3.lexeme());
-			returnSE.setLexeme(new SSLexLexeme("!" + strControlName1 + "."
+			returnSE.setLexeme(new SSLexLexeme("!" + strControlName1 + "." + strPropName3
 				,le3.token()));
 
 		
@@ -3033,7 +3044,7 @@ namespace BelmeRex.XPage
 			SSLexLexeme le0 = se0.lexeme();
 			returnSE.setLexeme(new SSLexLexeme("Count",le0.token()));
 
-			returnSE.Value = GetTableRecordCount(MainForm,MainForm.MainTableName);
+			returnSE.Value = GetTableRecordCount(MainForm,MainForm == null ? null : MainForm.MainTableName);
 			return returnSE;
 		}
 
@@ -3132,9 +3143,10 @@ namespace BelmeRex.XPage
 				if ( dr[FieldName].GetType() != typeof(DBNull) )
 					objRval = dr[FieldName];
 			}
-			catch
+			catch (Exception e)
 			{
-			
+				ErrorMessage = "取" + bfForm.PageName + "的列" + FieldName + "时出错：" + e.Message;
+				setAbort();
 			}
 
 			return objRval;
