@@ -119,9 +119,13 @@ namespace BelmeRex.Sys
                 // Form references in the statement are resolved against the given form before the
                 // SQL is run.
                 string sql = XFormYaccClass.RegexSql(SQL, bf);
-                // This return happens inside the try, so the wait cursor set above is left in
-                // place when the parsed SQL comes back empty.
-                if (sql == null || sql == "") return;
+                // Nothing runs when the parsed SQL comes back empty, so the wait cursor set above
+                // is reset before this return.
+                if (sql == null || sql == "")
+                {
+                    Cursor.Current = Cursors.Default;
+                    return;
+                }
 
                 DataAccessProxy.DataAccess da = new DataAccessProxy.DataAccess();
                 da.ExecSQL(DatabaseName, sql);
@@ -195,8 +199,10 @@ namespace BelmeRex.Sys
                 DataAccessProxy.DataAccess da = new DataAccessProxy.DataAccess();
                 return da.GetDBFieldValue(DatabaseName, sql);
             }
-            catch
-            { }
+            catch (Exception e)
+            {
+                MessageBox.Show(e.Message, "警告", MessageBoxButtons.OK, MessageBoxIcon.Information);
+            }
             return null;
         }
 	}

@@ -28,7 +28,10 @@ namespace BelmeRex.Sys
 		public DataIn(string filename,string databasename,bool AllowDoMain)
 		{
 			if(filename==null|| filename==""||databasename==null || databasename=="")
+			{
 				MessageBox.Show("数据导入文件参数错误", "提示", MessageBoxButtons.OK,MessageBoxIcon.Information);
+				OpenSuecced=false;
+			}
 			else
 			{
 				infile=filename;
@@ -95,7 +98,10 @@ namespace BelmeRex.Sys
 				}
 	
 				if(PipeDS.Tables["Version"].Rows[0][2].GetType()==typeof(System.DBNull))
+				{
 					MessageBox.Show("数据传输文件版本定义错误", "提示", MessageBoxButtons.OK,MessageBoxIcon.Information);
+					return false;
+				}
 
 				string versionname=PipeDS.Tables["Version"].Rows[0][2].ToString().ToLower();
 				object a=da.GetDBFieldValue(DatabaseName,"Select top 1 VersionName From Version");
@@ -106,7 +112,10 @@ namespace BelmeRex.Sys
 				}
 
 				if(PipeDS.Tables["Version"].Rows[0][1].GetType()==typeof(System.DBNull))
+				{
 					MessageBox.Show("数据传输文件版本定义错误", "提示", MessageBoxButtons.OK,MessageBoxIcon.Information);
+					return false;
+				}
 
 				string version=PipeDS.Tables["Version"].Rows[0][1].ToString();
 				a=da.GetDBFieldValue(DatabaseName,"Select top 1 Version From Version");
@@ -229,6 +238,7 @@ namespace BelmeRex.Sys
 							ncol = r["NOutColumns"].ToString();
 						if(r["AllowChild"].GetType()!=typeof(System.DBNull))
 							allowchild=r["AllowChild"].ToString();
+						else allowchild="";
 						if(r["Type"].GetType()!=typeof(System.DBNull))
 							TableType=r["Type"].ToString();
 						if (isin=="True")
@@ -370,7 +380,7 @@ namespace BelmeRex.Sys
 						{
 							string[] ncos=s.Split('.');
 							if (ncos.Length==2 && ncos[0]==dt.TableName)
-								applycol+=ncos[1];
+								applycol+=","+ncos[1]+",";
 						}
 					}
 				}
@@ -384,7 +394,7 @@ namespace BelmeRex.Sys
 					Application.DoEvents();
 					waitin.ShowText="数据导入--表 "+dt.TableName+"， 当前记录 "+Convert.ToString(row+1);
 					string v="";
-					String pm=dt.PrimaryKey[0].ColumnName;
+					String pm=dt.PrimaryKey.Length==0 ? "" : dt.PrimaryKey[0].ColumnName;
 					if (!allowdomain  ||
 						(dt.TableName!=MainName || TableType.Trim()!="表单") &&
 						(dt.TableName!=MainName+"Detail" && dt.TableName!=MainName+"子表"))
@@ -416,7 +426,7 @@ namespace BelmeRex.Sys
 					insertsql="Insert Into "+dt.TableName+" ( ";
 
 					foreach (DataColumn dc in dt.Columns) 
-						if (applycol.IndexOf(dc.ColumnName)==-1)
+						if (applycol.IndexOf(","+dc.ColumnName+",")==-1)
 							if( (dt.TableName==MainName+"Detail" || dt.TableName==MainName+"子表") 
 								&& dc.ColumnName==dt.PrimaryKey[0].ColumnName) continue;
 							else if(dt.Rows[row][dc.ColumnName]==null ||             
@@ -444,10 +454,10 @@ namespace BelmeRex.Sys
 								else rv=dt.Rows[row][dc.ColumnName];
 								if (dt.TableName==MainName+"Detail" || dt.TableName==MainName+"子表") 
 								{
-									if (applycol.IndexOf(dc.ColumnName)==-1
+									if (applycol.IndexOf(","+dc.ColumnName+",")==-1
 										&& dc.ColumnName!=dt.PrimaryKey[0].ColumnName) insertsql+=dc.ColumnName+",";
 								}
-								else if (applycol.IndexOf(dc.ColumnName)==-1) insertsql+=dc.ColumnName+",";
+								else if (applycol.IndexOf(","+dc.ColumnName+",")==-1) insertsql+=dc.ColumnName+",";
 								switch (dc.DataType.ToString())
 								{
 									case "System.String":
@@ -457,7 +467,7 @@ namespace BelmeRex.Sys
 										v+=" '"+rv.ToString()+"',";
 										break;
 									case "System.DateTime":	
-										v+=" '"+rv.ToString()+"',";
+										v+=" '"+Convert.ToDateTime(rv).ToString("yyyy-MM-ddTHH:mm:ss.fff",System.Globalization.DateTimeFormatInfo.InvariantInfo)+"',";
 										break;
 									case "System.Boolean":	
 										v+=" "+Convert.ToInt16(rv).ToString()+",";
@@ -511,13 +521,13 @@ namespace BelmeRex.Sys
 						{
 							string[] ncos=s.Split('.');
 							if (ncos.Length==2 && ncos[0]==dt.TableName)
-								applycol+=ncos[1];
+								applycol+=","+ncos[1]+",";
 						}
 					}
 				}
 
 				foreach (DataColumn dc in dt.Columns) 
-					if (applycol.IndexOf(dc.ColumnName)==-1)
+					if (applycol.IndexOf(","+dc.ColumnName+",")==-1)
 					{
 						if (!ValidateColumnExist(DatabaseName,dt.TableName,dc.ColumnName)) return false;
 						insertsql+=dc.ColumnName+",";
@@ -528,7 +538,7 @@ namespace BelmeRex.Sys
 				{
 					Application.DoEvents();
 					string v=insertsql;
-					String pm=dt.PrimaryKey[0].ColumnName;
+					String pm=dt.PrimaryKey.Length==0 ? "" : dt.PrimaryKey[0].ColumnName;
 					if (pm==null || pm=="")
 					{
 						MessageBox.Show("导入数据表"+dt.TableName+"没有主键定义",  "提示",  MessageBoxButtons.OK,MessageBoxIcon.Information);
@@ -551,7 +561,7 @@ namespace BelmeRex.Sys
 						continue;
 					}
 					foreach (DataColumn dc in dt.Columns) 
-						if (applycol.IndexOf(dc.ColumnName)==-1)
+						if (applycol.IndexOf(","+dc.ColumnName+",")==-1)
 						if(dt.Rows[row][dc.ColumnName].GetType()==typeof(System.DBNull)) v=v+" null, ";
 						else
 						{
@@ -565,7 +575,7 @@ namespace BelmeRex.Sys
 									v=v+" '"+rv.ToString()+"', ";
 									break;
 								case "System.DateTime":	
-									v=v+" '"+rv.ToString()+"', ";
+									v=v+" '"+Convert.ToDateTime(rv).ToString("yyyy-MM-ddTHH:mm:ss.fff",System.Globalization.DateTimeFormatInfo.InvariantInfo)+"', ";
 									break;
 								case "System.Boolean":	
 									v=v+" "+Convert.ToInt16(rv).ToString()+", ";

@@ -28,7 +28,7 @@ namespace BelmeRex.Sys
 		/// </summary>
 		public DataOut()
 		{
-			DefineDS.ReadXml("DataPipe.xml",XmlReadMode.ReadSchema);
+			DefineDS.ReadXml(Application.StartupPath + @"\DataPipe.xml",XmlReadMode.ReadSchema);
 		}
 
 		/// <summary>
@@ -79,7 +79,7 @@ namespace BelmeRex.Sys
 						return false;
 					}
 
-					if(PipeDS.Tables["Version"].Rows[0][2].GetType() == typeof(System.DBNull) ) MessageBox.Show("数据传输文件版本定义错误","提示",MessageBoxButtons.OK,MessageBoxIcon.Information);
+					if(PipeDS.Tables["Version"].Rows[0][2].GetType() == typeof(System.DBNull) ) { MessageBox.Show("数据传输文件版本定义错误","提示",MessageBoxButtons.OK,MessageBoxIcon.Information); return false; }
 					string pipeversionname = PipeDS.Tables["Version"].Rows[0][2].ToString();
 					object ariable = da.GetDBFieldValue(DatabaseName,"Select top 1 VersionName From Version");
 					if(ariable == null || ariable.ToString() != pipeversionname)
@@ -87,7 +87,7 @@ namespace BelmeRex.Sys
 						MessageBox.Show("数据传输文件版本与当前数据库版本冲突","提示",MessageBoxButtons.OK,MessageBoxIcon.Information);
 						return false;
 					}
-					if(PipeDS.Tables["Version"].Rows[0][1].GetType() == typeof(System.DBNull) ) MessageBox.Show("数据传输文件版本定义错误","提示",MessageBoxButtons.OK,MessageBoxIcon.Information);
+					if(PipeDS.Tables["Version"].Rows[0][1].GetType() == typeof(System.DBNull) ) { MessageBox.Show("数据传输文件版本定义错误","提示",MessageBoxButtons.OK,MessageBoxIcon.Information); return false; }
 					string pipeversion = PipeDS.Tables["Version"].Rows[0][1].ToString();
 					ariable = da.GetDBFieldValue(DatabaseName,"Select top 1 Version From Version");
 					if(ariable == null || ariable.ToString() != pipeversion)
@@ -138,6 +138,7 @@ namespace BelmeRex.Sys
 						}
 						//下级子表定义
 						if(cn["AllowChild"].GetType() != typeof(System.DBNull)) allowchild = cn["AllowChild"].ToString();
+						else allowchild = "";
 						//判断表是否存在
 						if(!this.ValidateTableExist(DatabaseName,maintablename)) return false;
 						//此表是否存在
@@ -321,7 +322,7 @@ namespace BelmeRex.Sys
 						{
 							Application.DoEvents();
 							waitout.ShowText = "数据导出--表 "+ tablename + "， 当前记录 " + Convert.ToString(i+1);	
-							string currentkeystr = TempDS.Tables[tablename].Rows[i][colname].ToString();
+							string currentkeystr = TempDS.Tables[tablename].Rows[i][colname].ToString().Replace("'","''");
 							if(PipeDS.Tables[parenttable].Select(parentcol + " = '"+currentkeystr+"'").Length != 0 && PipeDS.Tables[tablename].Select(colname+" = '"+currentkeystr+"'").Length == 0)
 							{
 								DataRow row = TempDS.Tables[tablename].Rows[i];
@@ -377,8 +378,8 @@ namespace BelmeRex.Sys
 						{
 							Application.DoEvents();
 							waitout.ShowText = "数据导出--表 "+ tablename + "， 当前记录 " + Convert.ToString(i+1);	
-							string currentkeystr = TempDS.Tables[tablename].Rows[i][colname].ToString();
-							string currentPkeystr = TempDS.Tables[tablename].Rows[i][pcolname].ToString();
+							string currentkeystr = TempDS.Tables[tablename].Rows[i][colname].ToString().Replace("'","''");
+							string currentPkeystr = TempDS.Tables[tablename].Rows[i][pcolname].ToString().Replace("'","''");
 							if(PipeDS.Tables[parenttable].Select(parentcol + " = '"+currentkeystr+"'").Length != 0 && PipeDS.Tables[tablename].Select(pcolname+" = '"+currentPkeystr+"'").Length == 0)
 							{
 								DataRow row = TempDS.Tables[tablename].Rows[i];
@@ -415,14 +416,14 @@ namespace BelmeRex.Sys
 				{
 					foreach(DataRelation prel in  prels)
 					{
-						if(sRelation.IndexOf(prel.RelationName) != -1) continue;
+						if((";" + sRelation).IndexOf(";" + prel.RelationName + ";") != -1) continue;
 						sql = this.GetTableSQL(prel.ParentTable.TableName,false,"");
 						if(sql == null || sql == "") return false;
 						sql = this.GetFilterSQL(prel.ParentTable.TableName,sql,tempSQL);
 						if(!this.GetDataFromSQL(DatabaseName,prel.ChildTable.TableName,prel.ParentTable.TableName,prel.ChildColumns[0].ColumnName,prel.ParentColumns[0].ColumnName,sql )) return false;
 						sRelation = sRelation + prel.RelationName + ";";
 						//递归取下级表
-						this.GetDataFromRelation(DatabaseName,prel.ParentTable.TableName,tempSQL);						
+						if(!this.GetDataFromRelation(DatabaseName,prel.ParentTable.TableName,tempSQL)) return false;						
 					}
 				}
 				
@@ -433,7 +434,7 @@ namespace BelmeRex.Sys
 					foreach(DataRelation crel in crels)
 					{
 						if(allowchild.IndexOf(crel.ParentTable.TableName+"-"+crel.ChildTable.TableName) == -1)  continue;
-						if(sRelation.IndexOf(crel.RelationName + ";") != -1) 
+						if((";" + sRelation).IndexOf(";" + crel.RelationName + ";") != -1) 
 							continue;
 						sql = this.GetTableSQL(crel.ChildTable.TableName,false,"");
 						if(sql == null || sql == "") return false; 
@@ -441,7 +442,7 @@ namespace BelmeRex.Sys
 						if(!this.GetDataFromSQL(DatabaseName,crel.ParentTable.TableName,crel.ChildTable.TableName,crel.ParentColumns[0].ColumnName,crel.ChildColumns[0].ColumnName,crel.ChildTable.PrimaryKey[0].ColumnName,sql)) return false;
 						sRelation = sRelation + crel.RelationName + ";";
 						//递归取下级表
-						this.GetDataFromRelation(DatabaseName,crel.ChildTable.TableName,tempSQL);						
+						if(!this.GetDataFromRelation(DatabaseName,crel.ChildTable.TableName,tempSQL)) return false;						
 					}					
 				}
 				return true;
@@ -476,10 +477,12 @@ namespace BelmeRex.Sys
 					}
 					//执行出操作
 					this.Pipeout(SourceDatabaseName,tablename,fsql,false);//执行出操作
-					this.DataPipeInSingle(TargetDatabaseName,true,tablename,true);//执行入操作
+					if(File.Exists(Application.StartupPath+@"\Data\"+tablename+".xml")) this.DataPipeInSingle(TargetDatabaseName,true,tablename,true);//导出成功才执行入操作
 				}
-				catch
-				{}
+				catch(Exception e)
+				{
+					MessageBox.Show(e.Message,"数据导出出错",MessageBoxButtons.OK,MessageBoxIcon.Information);
+				}
 			}
 		}
 
@@ -488,10 +491,10 @@ namespace BelmeRex.Sys
 		/// </summary>
 		private bool DataPipeInSingle(string database,bool allowdomain,string sheetname,bool bMessage)
 		{
+			//初始化等待窗口
+			Wait w = new Wait();
 			try
 			{
-				//初始化等待窗口
-				Wait w = new Wait();
 				//载入数据
 				w.ShowText = "请稍候，正在载入数据...";
 				Application.DoEvents();
@@ -507,6 +510,7 @@ namespace BelmeRex.Sys
 			}
 			catch(Exception e)
 			{
+				w.Dispose();
 				MessageBox.Show(e.Message,"数据导入错误",MessageBoxButtons.OK,MessageBoxIcon.Information);
 				return false;
 			}
@@ -573,6 +577,7 @@ namespace BelmeRex.Sys
 				dstStream = new FileStream(dstFile, FileMode.Create, FileAccess.Write);
 				C1.C1Zip.C1ZStreamWriter zipStream = new C1.C1Zip.C1ZStreamWriter(dstStream);
 				StreamCopy(zipStream, srcStream);
+				zipStream.Close();
 			}
 			catch 
 			{
@@ -617,7 +622,7 @@ namespace BelmeRex.Sys
 			foreach(string s in str01)
 			{
 				//取表与条件
-				string[] str02 = s.Split('-');
+				string[] str02 = s.Split(new char[]{'-'},2);
 				if(str02.Length != 2)continue;
 				if(str02[0].Trim().ToUpper() == sTableName.Trim().ToUpper())
 				{

@@ -34,6 +34,7 @@ namespace BelmeRex.Sys
                 Backup frm = new Backup(HostName, DatabaseName, DatabaseRemark, saPassword);
                 Cursor.Current = Cursors.Default;
                 frm.ShowDialog();
+                frm.Dispose();
             }
             catch (Exception e)
             {
@@ -60,6 +61,7 @@ namespace BelmeRex.Sys
                 RestoreDataBase frm = new RestoreDataBase(HostName, DatabaseName, DatabaseRemark, saPassword);
                 Cursor.Current = Cursors.Default;
                 frm.ShowDialog();
+                frm.Dispose();
             }
             catch (Exception e)
             {

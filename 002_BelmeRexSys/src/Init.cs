@@ -38,7 +38,7 @@ namespace BelmeRex.Sys
 					if(line =="") continue ;
 					//将记录的内容分成两段
 					string[] SplitResult;
-					SplitResult = line.Split(':');
+					SplitResult = line.Split(new char[]{':'},2);
 					if(SplitResult.Length < 1) continue;
 					string loadcondstr = null , loadsql = null;
 					if(SplitResult.Length > 1)
@@ -84,6 +84,7 @@ namespace BelmeRex.Sys
 			}
 			catch(Exception e)
 			{
+				Cursor.Current = Cursors.Default;
 				MessageBox.Show("启动加载错误，"+e.Message,"警告",MessageBoxButtons.OK,MessageBoxIcon.Warning);
 				return false;
 			}

@@ -15,20 +15,18 @@ namespace C1.C1Zip
 	}
 
 	/// <summary>
-	/// Compresses what is written to it into the base stream. Each Flush writes the whole data written so far
-	/// as one complete compressed stream from the base stream's starting position, so a flushed but never
-	/// closed writer leaves a readable file.
+	/// Compresses what is written to it into the base stream. As with a real compressor, the compressed
+	/// stream is complete only once the writer is closed: Close writes the whole data as one compressed stream,
+	/// so a writer that is never closed leaves no readable data.
 	/// </summary>
 	public class C1ZStreamWriter : Stream
 	{
 		private Stream baseStream;
-		private long lStart;
 		private MemoryStream data = new MemoryStream();
 
 		public C1ZStreamWriter(Stream BaseStream)
 		{
 			baseStream = BaseStream;
-			lStart = BaseStream.Position;
 		}
 
 		public override void Write(byte[] buffer, int offset, int count)
@@ -38,13 +36,21 @@ namespace C1.C1Zip
 
 		public override void Flush()
 		{
-			baseStream.Position = lStart;
-			using (DeflateStream ds = new DeflateStream(baseStream, CompressionMode.Compress, true))
-			{
-				ds.Write(data.GetBuffer(), 0, (int)data.Length);
-			}
-			baseStream.SetLength(baseStream.Position);
 			baseStream.Flush();
+		}
+
+		protected override void Dispose(bool disposing)
+		{
+			if (disposing && data != null)
+			{
+				using (DeflateStream ds = new DeflateStream(baseStream, CompressionMode.Compress, true))
+				{
+					ds.Write(data.GetBuffer(), 0, (int)data.Length);
+				}
+				baseStream.Flush();
+				data = null;
+			}
+			base.Dispose(disposing);
 		}
 
 		public override bool CanRead { get { return false; } }

@@ -39,20 +39,99 @@ public class DataPipeTests
 		Assert.Equal("甲", ds.Tables["Version"].Rows[0]["DomainName"]);
 	}
 
-	/// <summary>Writes DataPipe.xml (order sheets: details go along, notes and Remark do not) and PipeXsd/Orders.xsd,
-	/// then exports order S1 of book.</summary>
-	static void Export(string book, bool message)
+	/// <summary>Writes DataPipe.xml (order sheets: the children allow go along, notes and Remark do not) and
+	/// PipeXsd/Orders.xsd, then exports order S1 of book.</summary>
+	static void Export(string book, bool message, string allow = "Orders-OrdersDetail")
+	{
+		Pipe("Orders", allow, "表单", "Orders.Remark").WriteXml(Path.Combine(InFolder.Dir, "DataPipe.xml"), XmlWriteMode.WriteSchema);
+		InFolder.Schema(Path.Combine(InFolder.Dir, "PipeXsd/Orders.xsd"), "Orders", true);
+		if (book != null) new DataOut().Pipeout(book, "Orders", "S1", message);
+	}
+
+	/// <summary>A data exchange definition: the row of table (children allow, columns nout not carried) and the Version row.</summary>
+	static DataSet Pipe(string table, string allow, string type, string nout)
 	{
 		DataSet ds = new DataSet("DataPipe");
 		DataTable t = ds.Tables.Add("TablesDefine");
 		foreach (string c in "MianName ChinessName AllowChild Type FilterSQL NOutColumns IsIn".Split(' ')) t.Columns.Add(c);
-		t.Rows.Add("Orders", "订单", "Orders-OrdersDetail", "表单", null, "Orders.Remark", null);
+		t.Rows.Add(table, "订单", allow, type, null, nout, null);
 		DataTable v = ds.Tables.Add("Version");
 		foreach (string c in "ID Version VersionName DomainName".Split(' ')) v.Columns.Add(c);
 		v.Rows.Add("1", "1.0", "进销存", "");
-		ds.WriteXml(Path.Combine(InFolder.Dir, "DataPipe.xml"), XmlWriteMode.WriteSchema);
-		InFolder.Schema(Path.Combine(InFolder.Dir, "PipeXsd/Orders.xsd"), "Orders", true);
-		if (book != null) new DataOut().Pipeout(book, "Orders", "S1", message);
+		return ds;
+	}
+
+	[Fact]
+	public void DataOutReadsDataPipeFromItsFolderWhateverTheCurrentDirectory()
+	{
+		InFolder.Run(si, "", "DataPipeTests.OtherDirectory");
+	}
+
+	static void OtherDirectory(string[] a)
+	{
+		Export(null, false);
+		Environment.CurrentDirectory = Path.GetTempPath();
+		new DataOut();
+	}
+
+	[Fact]
+	public void PipeoutFailsWhenATableFurtherOnFails()
+	{
+		BookA("DeepA");
+		InFolder.Run(si, "", "DataPipeTests.Deep", "DeepA");
+	}
+
+	/// <summary>Region, parent of Customer, is in the schema but not in the book.</summary>
+	static void Deep(string[] a)
+	{
+		Export(null, false);
+		string xsd = Path.Combine(InFolder.Dir, "PipeXsd/Orders.xsd");
+		DataSet ds = new DataSet();
+		ds.ReadXmlSchema(xsd);
+		ds.Tables.Add("Region").Columns.Add("CustomerID");
+		ds.Relations.Add("RegionCustomer", ds.Tables["Region"].Columns[0], ds.Tables["Customer"].Columns[0], false);
+		ds.WriteXmlSchema(xsd);
+		Assert.DoesNotContain("导出完成", InFolder.Texts(delegate { new DataOut().Pipeout(a[0], "Orders", "S1", true); }));
+		Assert.False(File.Exists(Path.Combine(InFolder.Dir, "Data/Orders.xml")));
+	}
+
+	[Fact]
+	public void ASheetWithoutAllowChildGoesOutAndInWithoutChildren()
+	{
+		BookA("NoChildA");
+		InFolder.Book(si, si.Url, "NoChildB", "进销存", "乙", null, 0);
+		InFolder.Run(si, "", "DataPipeTests.NoChild", "NoChildA", "NoChildB");
+	}
+
+	static void NoChild(string[] a)
+	{
+		bool b = false;
+		Assert.Equal("", InFolder.Texts(delegate { Export(a[0], false, null); }));
+		string file = Path.Combine(InFolder.Dir, "Data/Orders.xml");
+		Assert.Equal("", InFolder.Texts(delegate { b = new DataIn(file, a[1], false).DataPipeIn("Orders", false); }));
+		Assert.True(b);
+		Assert.Equal("C1", InFolder.Value(a[1], "select CustomerID from Orders where SheetID = 'S1'"));
+		Assert.Equal(0, Convert.ToInt32(InFolder.Value(a[1], "select count(*) from OrdersDetail")));
+	}
+
+	[Fact]
+	public void DataInLeavesOutOnlyTheColumnsNamed()
+	{
+		DataSet ds = Pipe("Goods", null, null, "Goods.NameEn");
+		DataTable g = ds.Tables.Add("Goods");
+		foreach (string c in "GoodsID Name NameEn".Split(' ')) g.Columns.Add(c);
+		g.PrimaryKey = new DataColumn[] { g.Columns[0] };
+		g.Rows.Add("G1", "笔", "pen");
+		string file = Path.Combine(si.Folder, "Goods.xml");
+		ds.WriteXml(file, XmlWriteMode.WriteSchema);
+		foreach (string book in new string[] { "NameA", "NameB" })
+		{
+			InFolder.Book(si, si.Url, book, "进销存", "乙", null, 0);
+			si.Exec(si.Url, book, "create table Goods (GoodsID varchar(20) primary key, Name nvarchar(50), NameEn nvarchar(50))");
+			Assert.Equal("", InFolder.Texts(delegate { Assert.True(new DataIn(file, book, book == "NameA").DataPipeIn("Goods", false)); }));
+			Assert.Equal("笔", InFolder.Value(book, "select Name from Goods"));
+			Assert.Equal(DBNull.Value, InFolder.Value(book, "select NameEn from Goods"));
+		}
 	}
 
 	[Fact]
