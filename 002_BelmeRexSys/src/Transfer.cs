@@ -87,9 +87,9 @@ namespace BelmeRex.Sys
 			//检测点，记录列数出错
 			else if (colCount<=0)
 				MessageBox.Show("没有数据可供保存","提示",MessageBoxButtons.OK,MessageBoxIcon.Information);
-			//检测点，记录是否大于Excel单Sheet容量
-			else if (recordCount>65536)
-				MessageBox.Show("数据记录数太多(最多不能超过65536条)，不能保存","提示",MessageBoxButtons.OK,MessageBoxIcon.Information);
+			//检测点，记录是否大于Excel单Sheet容量（65536行，第一行是列标题）
+			else if (recordCount>65535)
+				MessageBox.Show("数据记录数太多(最多不能超过65535条)，不能保存","提示",MessageBoxButtons.OK,MessageBoxIcon.Information);
 			//检测点，记录列数是否大于Excel单Sheet容量
 			else if (colCount>255)
 				MessageBox.Show("数据记录行数太多，不能保存","提示",MessageBoxButtons.OK,MessageBoxIcon.Information);
@@ -116,9 +116,10 @@ namespace BelmeRex.Sys
 					}
 				}
                 Excel.ApplicationClass objExcel=null;
+                ProgressBar pb=null;
                 try 
                 {
-                    ProgressBar pb=new ProgressBar("导出进度");					
+                    pb=new ProgressBar("导出进度");					
                     pb.Show();
                     pb.Refresh();    
 
@@ -184,6 +185,7 @@ namespace BelmeRex.Sys
                 }
                 catch(Exception ee)
                 {
+                    if(pb!=null) pb.Close();
                     MessageBox.Show(ee.Message,"警告",MessageBoxButtons.OK,MessageBoxIcon.Warning);
                     return;
                 }
@@ -485,9 +487,10 @@ namespace BelmeRex.Sys
                 //写入数据
                 streamWriter.Flush();
             }
-            catch(Exception ex)
+            catch
             {
-                MessageBox.Show(ex.Message,"警告",MessageBoxButtons.OK,MessageBoxIcon.Warning);
+                //出错由调用者提示，不返回单据编号
+                throw;
             }
             //操作完成关闭对象 
             finally
@@ -532,7 +535,7 @@ namespace BelmeRex.Sys
 		
 					if (tps.From != null && tps.From!="")
 					{
-						strForeignColumn=dr.ParentColumns[0].ColumnName;
+						strForeignColumn=dr.ChildColumns[0].ColumnName;
 				
 						iRows=0;						
 
@@ -552,7 +555,8 @@ namespace BelmeRex.Sys
 						{
 							string strWhere="";
 							string strForeignColumnTemp=GetForeignKeyName(sSource,tps.From);
-							if (strForeignColumnTemp!=null)
+							//无来源主表行（目的主表无来源）时，不加条件
+							if (strForeignColumnTemp!=null && drSourceMainCurrent!=null)
 							{
 								Type tt=sSource.DataSet.Tables[tps.From].Columns[strForeignColumnTemp].DataType;
 								if (tt==typeof(System.String) || tt==typeof(System.Guid) || tt==typeof(System.DateTime))
@@ -658,7 +662,7 @@ namespace BelmeRex.Sys
 				{
 					if(dr.ChildTable.TableName==TableName)
 					{
-						strForeignColumn=dr.ParentColumns[0].ColumnName;
+						strForeignColumn=dr.ChildColumns[0].ColumnName;
 						break;
 					}					
 				}
@@ -822,7 +826,7 @@ namespace BelmeRex.Sys
 									if (child_pk[0].DataType==typeof(System.Guid))
 										drNew[strTargetPrimaryValue]=Guid.NewGuid();
 								}
-								string strTargetForeignColumn=dr.ParentColumns[0].ColumnName;
+								string strTargetForeignColumn=dr.ChildColumns[0].ColumnName;
 								drNew[strTargetForeignColumn]=objOldPrimaryValue;
 								
 								dr.ChildTable.Rows.Add(drNew);
@@ -989,7 +993,8 @@ namespace BelmeRex.Sys
                 //数组中有多个文件  单据文件+Exchange.xml
                 if(iAdd>1)
                 {
-                    //进行压缩
+                    //进行压缩，未保存成功的条目不占位置
+                    Array.Resize(ref files,iAdd);
                     CompressFiles(ZipFile,files);
 
                     //删除文件夹下生成的xml文件
@@ -1198,15 +1203,12 @@ namespace BelmeRex.Sys
                     }
                 }
 
-                //获取临时存放数据文件的文件名
-				 
-                string[] xmlfiles=System.IO.Directory.GetFiles(folder,"*.xml");
-                if(xmlfiles.Length>0)
+                //删除从Zip文件中解压出的文件，文件夹中其它文件保留
+                C1.C1Zip.C1ZipFile zp=new C1.C1Zip.C1ZipFile();
+                zp.Open(ZipFile);
+                foreach (C1.C1Zip.C1ZipEntry e in zp.Entries)
                 {
-                    foreach(string filetemp in xmlfiles)
-                    {
-                        File.Delete(filetemp);
-                    }
+                    File.Delete(folder+"\\"+Path.GetFileName(e.FileName));
                 }
             }			
             catch(Exception ee)
@@ -1480,9 +1482,9 @@ namespace BelmeRex.Sys
                     {
                         object objRe=XFormYaccClass.Parse(strCommand,bf);
                     }
-                    catch
+                    catch(Exception ee)
                     {
-						
+                        MessageBox.Show(ee.Message,"提示",MessageBoxButtons.OK,MessageBoxIcon.Information);
                     }
                 }
             }

@@ -42,6 +42,7 @@ namespace BelmeRex.Sys
 				if (registryKey!=null)
 				{
 					object objPath=registryKey.GetValue("Path",null);
+					registryKey.Close();
 					if (objPath!=null)
 					{
 						string s=objPath.ToString();
@@ -88,6 +89,7 @@ namespace BelmeRex.Sys
 				if (registryKey!=null)
 				{
 					object objPath=registryKey.GetValue("Path",null);
+					registryKey.Close();
 					if (objPath!=null)
 					{
 						return objPath.ToString();
@@ -120,7 +122,11 @@ namespace BelmeRex.Sys
 				registryKey=Registry.LocalMachine.OpenSubKey(StrRegPath);
 				// Returns "localhost" when the default instance's Setup key exists, "" when it is
 				// absent, and null after an error has been shown.
-				if (registryKey!=null)return strNewInstance;
+				if (registryKey!=null)
+				{
+					registryKey.Close();
+					return strNewInstance;
+				}
 			}
 			catch (Exception ex)
 			{
@@ -144,6 +150,7 @@ namespace BelmeRex.Sys
 				if (registryKey!=null)
 				{
 					object objPath=registryKey.GetValue("SQLPath",null);
+					registryKey.Close();
 					if (objPath!=null)
 					{
 						return objPath.ToString()+"\\BINN";
@@ -179,15 +186,18 @@ namespace BelmeRex.Sys
 				if (registryKey==null)return alSQLInstance;
 
 				string[] keyNames=registryKey.GetSubKeyNames();
+				registryKey.Close();
 				foreach (string keyName in keyNames)
 				{
 					StrReg=StrRegPathRoot+"\\"+keyName+"\\Setup";
 					registryKey=Registry.LocalMachine.OpenSubKey(StrReg);
 					if (registryKey==null)continue;
 
-					// A Setup key without SQLPath makes ToString throw, and the catch then
-					// discards the whole list, returning null.
-					StrReg=registryKey.GetValue("SQLPath").ToString()+"\\BINN";
+					// A Setup key without SQLPath is no instance and is skipped.
+					object objPath=registryKey.GetValue("SQLPath");
+					registryKey.Close();
+					if (objPath==null)continue;
+					StrReg=objPath.ToString()+"\\BINN";
 
 					alSQLInstance.Add(new SQLInstanceStruct(keyName.ToLower(),StrReg));
 				}
@@ -271,9 +281,10 @@ namespace BelmeRex.Sys
 				/// 如果账套的实例失败，则先后检查缺省实例、新版本实例、其它的实例
 				strNewInstance=GetlocalhostInstance();
 				// Fallbacks are tried only when they differ from the saved instance, which already
-				// failed. A switch is always announced because accounts kept under the old
-				// instance may not be visible.
-				if (strNewInstance!=strPreviousInstance)
+				// failed, and when their lookup did not fail (null, after an error was shown). A
+				// switch is always announced because accounts kept under the old instance may not
+				// be visible.
+				if (strNewInstance!=null && strNewInstance!=strPreviousInstance)
 				{
 					if (StartSQLServer(strNewInstance,".")==1)
 					{
@@ -283,10 +294,10 @@ namespace BelmeRex.Sys
 					}
 				}
 
-				// Unlike the first branch, a null or empty result is not filtered out here before
-				// StartSQLServer is called.
+				// Unlike the first branch, an empty result is not filtered out here before
+				// StartSQLServer is called; a null one is.
 				strNewInstance=GetNewInstance();
-				if (strNewInstance!=strPreviousInstance)
+				if (strNewInstance!=null && strNewInstance!=strPreviousInstance)
 				{
 					if (StartSQLServer(strNewInstance,".")==1)
 					{
@@ -352,17 +363,17 @@ namespace BelmeRex.Sys
 			{
 				/// 获取实例的目录
 				strNewInstance=GetNewInstance();
-				// On Windows 98 both the name and its directory are needed; if either lookup
-				// errors, detection stops.
+				// On Windows 98 both the name and its directory are needed. An error in the name
+				// lookup stops detection; an instance not installed ("") is skipped.
 				strNewInstancePath=GetNewInstancePath();
-				if (strNewInstancePath==null || strNewInstance==null)return null;
+				if (strNewInstance==null)return null;
 
-				if (StartSQLServerFromWindows98(strNewInstancePath,strNewInstance))return strNewInstance;
+				if (strNewInstance!="" && StartSQLServerFromWindows98(strNewInstancePath,strNewInstance))return strNewInstance;
 
 				strNewInstance=GetlocalhostInstance();
 				strNewInstancePath=GetlocalhostInstancePath();
-				if (strNewInstancePath==null || strNewInstance==null)return null;
-				if (StartSQLServerFromWindows98(strNewInstancePath,strNewInstance))return strNewInstance;
+				if (strNewInstance==null)return null;
+				if (strNewInstance!="" && StartSQLServerFromWindows98(strNewInstancePath,strNewInstance))return strNewInstance;
 
 				alSQLInstance=GetSQLInstances();
 				if (alSQLInstance==null)return null;
@@ -452,7 +463,10 @@ namespace BelmeRex.Sys
 					da.SetServerName(strNewInstance);
 				}
 			}
-			catch{}
+			catch (Exception ex)
+			{
+				MessageBox.Show(ex.Message,"提示",MessageBoxButtons.OK,MessageBoxIcon.Information);
+			}
 		}
 
 		/// <summary>
@@ -465,9 +479,14 @@ namespace BelmeRex.Sys
 
 			if (strSQLInstance!="localhost")
 			{
-				// Unlike StartSQLServer, a bare non-default name without a backslash keeps the
-				// default service names here.
-				if (strSQLInstance.IndexOf("\\")>0)
+				// As in StartSQLServer, a bare name like "abc" maps to MSSQL$abc/SQLAgent$abc, and
+				// for "host\abc" the part after the backslash is used.
+				if (strSQLInstance.IndexOf("\\")==-1)
+				{
+					strSQLServerService="MSSQL$"+strSQLInstance;
+					strSQLAgentService="SQLAgent$"+strSQLInstance;
+				}
+				else
 				{
 					string[] Strs=strSQLInstance.Split('\\');
 					strSQLServerService="MSSQL$"+Strs[1];
@@ -711,12 +730,13 @@ namespace BelmeRex.Sys
 				p.StartInfo.FileName=strInstall;
 				p.StartInfo.Arguments=fileNameService;
 				p.StartInfo.WindowStyle=ProcessWindowStyle.Hidden;
-				p.Start();
-
-				// The loop waits until Process_OnExit clears the static flag. Because the flag is
+				// The loop waits until Process_OnExit clears the static flag, which is set before the
+				// start so that an installer exiting at once still clears it. Because the flag is
 				// static, two concurrent installs share it, and the first exit releases both
 				// waits.
 				IsRunning=true;
+				p.Start();
+
 				while (IsRunning)
 				{
 					System.Threading.Thread.Sleep(1000);
@@ -837,14 +857,17 @@ namespace BelmeRex.Sys
 
 				foreach (Process p in ps)
 				{
-					// Reading MainModule can throw for system or inaccessible processes, and the
-					// outer catch then ends the whole scan with false rather than skipping that
-					// one process.
-					string strFileName =  p.MainModule.FileName;
-					if ( strFileName.ToLower() == FileName)
+					// Reading MainModule can throw for system or inaccessible processes; such a
+					// process is skipped.
+					try
 					{
-						return true;
+						string strFileName =  p.MainModule.FileName;
+						if ( strFileName.ToLower() == FileName)
+						{
+							return true;
+						}
 					}
+					catch{}
 				}
 				return false;
 			}

@@ -40,7 +40,11 @@ public class ExchangeTests
 
 		string folder = Path.Combine(InFolder.Dir, "In");
 		Directory.CreateDirectory(folder);
+		File.WriteAllText(Path.Combine(folder, "Keep.xml"), "<Keep/>");
 		Assert.Equal("数据解压缩并导入完毕", InFolder.Texts(delegate { new Transfer().FileToExchange(zip, folder, "Exchange.xml", a[1]); }));
+		// the files taken from the zip are removed, the folder's own file stays
+		Assert.False(File.Exists(Path.Combine(folder, "Exchange.xml")));
+		Assert.True(File.Exists(Path.Combine(folder, "Keep.xml")));
 		Assert.Equal(2, Convert.ToInt32(InFolder.Value(a[1], "select count(*) from Orders")));
 		Assert.Equal(6, Convert.ToInt32(InFolder.Value(a[1], "select sum(Qty) from OrdersDetail")));
 		Assert.False(File.Exists(Path.Combine(InFolder.Dir, "save.xml")));

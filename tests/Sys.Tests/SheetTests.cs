@@ -48,6 +48,55 @@ public class SheetTests
 		Assert.Equal(3, target.DataSet.Tables["DeliveryDetail"].Rows.Count);
 	}
 
+	[Fact]
+	public void SheetToSheetLinksDetailRowsByTheRelationsChildColumns()
+	{
+		Bills("BillA", "Orders");
+	}
+
+	[Fact]
+	public void SheetToSheetWithoutAMainSourceTakesAllSourceDetailRows()
+	{
+		Bills("BillB");
+	}
+
+	void Bills(params string[] a)
+	{
+		InFolder.Book(si, si.Url, a[0], "进销存", "甲", "S1", 1);
+		si.Exec(si.Url, a[0], "create table Bill (BillID varchar(20) primary key, CustomerID varchar(20));"
+			+ "create table BillLine (LineID uniqueidentifier primary key, BillNo varchar(20), Goods nvarchar(50), Qty int)");
+		InFolder.Run(si, "", "SheetTests.Bill", a);
+	}
+
+	/// <summary>Order S1 becomes a Bill (its From, if any, is a[1]); the order's detail links by OrderNo, the bill's lines by BillNo.</summary>
+	static void Bill(string[] a)
+	{
+		DataSet ds = new DataSet("Bill");
+		DataTable o = ds.Tables.Add("Orders"), d = ds.Tables.Add("OrdersDetail"), b = ds.Tables.Add("Bill"), l = ds.Tables.Add("BillLine");
+		o.PrimaryKey = new DataColumn[] { o.Columns.Add("SheetID") };
+		b.PrimaryKey = new DataColumn[] { b.Columns.Add("BillID") };
+		d.PrimaryKey = new DataColumn[] { d.Columns.Add("DetailID", typeof(int)) };
+		l.PrimaryKey = new DataColumn[] { l.Columns.Add("LineID", typeof(Guid)) };
+		foreach (DataTable t in ds.Tables)
+			t.Columns.Add(t == d ? "OrderNo" : t == l ? "BillNo" : "CustomerID");
+		foreach (DataTable t in new DataTable[] { d, l })
+		{
+			t.Columns.Add("Goods");
+			t.Columns.Add("Qty", typeof(int));
+		}
+		ds.Relations.Add(o.Columns["SheetID"], d.Columns["OrderNo"]);
+		ds.Relations.Add(b.Columns["BillID"], l.Columns["BillNo"]);
+		Directory.CreateDirectory(Path.Combine(InFolder.Dir, "Xml"));
+		ds.WriteXmlSchema(Path.Combine(InFolder.Dir, "Xml/Bill.xsd"));
+		File.WriteAllText(Path.Combine(InFolder.Dir, "Xml/Orders.xml"), "<Sheet MainTable=\"Orders\"><Table Name=\"Orders\" Load=\"true\"><SQL>Select * From Orders Where SheetID = 'S1'</SQL></Table>"
+			+ "<Table Name=\"OrdersDetail\" Load=\"true\"><SQL>Select DetailID, SheetID As OrderNo, Goods, Qty From OrdersDetail Where SheetID = 'S1'</SQL></Table></Sheet>");
+		File.WriteAllText(Path.Combine(InFolder.Dir, "Xml/Bill.xml"), "<Sheet MainTable=\"Bill\"><Table Name=\"Bill\" Type=\"单据\"" + (a.Length > 1 ? " From=\"" + a[1] + "\"" : "")
+			+ "><Column Name=\"CustomerID\" From=\"#CustomerID\"/></Table><Table Name=\"BillLine\" From=\"OrdersDetail\"><Column Name=\"Goods\" From=\"@Goods\"/><Column Name=\"Qty\" From=\"@Qty\"/></Table></Sheet>");
+		string id = null;
+		Assert.Equal("", InFolder.Texts(delegate { id = new Transfer().SheetToSheet(null, "Bill", a[0], "Bill.xsd", "Orders.xml", "Bill.xsd", "Bill.xml"); }));
+		Assert.Equal(5, System.Convert.ToInt32(InFolder.Value(a[0], "select sum(Qty) from BillLine where BillNo = '" + id + "'")));
+	}
+
 	/// <summary>The form a sheet's SQL takes its values from: a text box name holding text.</summary>
 	static BelmeRex.XForm.XForm Parent(string name, string text)
 	{

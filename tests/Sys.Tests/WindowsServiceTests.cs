@@ -84,7 +84,34 @@ public class WindowsServiceTests : IDisposable
 	}
 
 	[Fact]
-	public void DetectSQLServerInstanceFormWindows98StartsTheChosenInstance()
+	public void DetectSQLServerInstanceSkipsTheNewInstanceWhoseLookupFails()
+	{
+		// the book's instance fails to start; the new instance's path has no instance folder, which its lookup reports
+		Account(@"HOST\Old");
+		Seed(Keys[0], "Path", "sqlservr");
+		using (MessageBoxWatcher w = new MessageBoxWatcher())
+		{
+			Assert.Null(new WindowsService().DetectSQLServerInstance());
+			Assert.StartsWith("没有安装SQL Server 或 SQL Server Agent不能运行", w.Texts[w.Texts.Count - 1]);
+		}
+	}
+
+	[Fact]
+	public void DetectSQLServerInstanceGoesPastASetupKeyWithoutSQLPath()
+	{
+		Seed(Keys[2] + @"\Tools\Setup", "Version", "8.0");
+		Seed(Keys[2] + @"\Other\Setup", "SQLPath", @"C:\Other");
+		using (MessageBoxWatcher w = new MessageBoxWatcher())
+		{
+			// Other is tried (its service cannot start here), then the not-installed message
+			Assert.Null(new WindowsService().DetectSQLServerInstance());
+			Assert.Equal(2, w.Texts.Count);
+			Assert.StartsWith("没有安装SQL Server 或 SQL Server Agent不能运行", w.Texts[1]);
+		}
+	}
+
+	/// <summary>sqlservr.exe and sqlagent.exe on PATH: scripts that log their folder and arguments.</summary>
+	void Scripts()
 	{
 		foreach (string exe in new string[] { "sqlservr.exe", "sqlagent.exe" })
 		{
@@ -92,6 +119,12 @@ public class WindowsServiceTests : IDisposable
 			Process.Start("chmod", "+x \"" + Path.Combine(dir, "bin", exe) + "\"").WaitForExit();
 		}
 		Environment.SetEnvironmentVariable("PATH", Path.Combine(dir, "bin") + ":" + path);
+	}
+
+	[Fact]
+	public void DetectSQLServerInstanceFormWindows98StartsTheChosenInstance()
+	{
+		Scripts();
 		Directory.CreateDirectory(Path.Combine(dir, "MSSQL$NEW/Binn"));
 		Directory.CreateDirectory(Path.Combine(dir, "Other/BINN"));
 		Seed(Keys[0], "Path", dir.Replace('/', '\\') + @"\MSSQL$NEW\Binn");
@@ -107,6 +140,17 @@ public class WindowsServiceTests : IDisposable
 		}
 		Assert.Equal(new string[] { "sqlservr.exe " + dir + "/MSSQL$NEW/Binn -s new", "sqlagent.exe " + dir + "/MSSQL$NEW/Binn",
 			"sqlservr.exe " + dir + "/Other/BINN", "sqlagent.exe " + dir + "/Other/BINN" }, File.ReadAllLines(Path.Combine(dir, "log")));
+	}
+
+	[Fact]
+	public void DetectSQLServerInstanceFormWindows98GoesPastInstancesNotInstalled()
+	{
+		// neither the new version's instance nor the default one is installed
+		Scripts();
+		Directory.CreateDirectory(Path.Combine(dir, "Other/BINN"));
+		Seed(Keys[2] + @"\Other\Setup", "SQLPath", Path.Combine(dir, "Other"));
+		using (new MessageBoxWatcher())
+			Assert.Equal("other", new WindowsService().DetectSQLServerInstanceFormWindows98());
 	}
 
 	[Fact]
