@@ -17,8 +17,6 @@ class Program
 {
 	static int Main()
 	{
-		// the product reads DataPipe.xml from the working folder, as when started from its own folder
-		Directory.SetCurrentDirectory(Application.StartupPath);
 		string sqlPort = ConfigurationManager.AppSettings["SqlPort"];
 		string url = ConfigurationManager.AppSettings["ServerUrl"];
 		string port = url.Substring(url.IndexOf(':') + 1);
