@@ -20,16 +20,21 @@ namespace BelmeRex.XBackup
             SqlConnection conn = new SqlConnection();
             DataSet buDataSet = new DataSet();
             string conStr;
-            // The sa password is concatenated into the string as given, with a space on each side
-            // of it.
-            conStr = "data source= " + mashine + ";database=msdb;user id=sa;pwd= " + saPassword + " ; pooling = false";
+            // The builder quotes the machine name and sa password, so a ';' or '=' in them stays
+            // part of the value.
+            SqlConnectionStringBuilder conBuilder = new SqlConnectionStringBuilder();
+            conBuilder.DataSource = mashine;
+            conBuilder.InitialCatalog = "msdb";
+            conBuilder.UserID = "sa";
+            conBuilder.Password = saPassword;
+            conBuilder.Pooling = false;
+            conStr = conBuilder.ConnectionString;
             if (conStr == null)
                 return null;
             conn.ConnectionString = conStr;
 
-            conn.Open();
-            // The adapter opens its own connection from conStr; conn is opened and closed
-            // separately around it.
+            // The adapter opens its own connection from conStr; conn is opened in the try below,
+            // so the finally always closes it.
             SqlDataAdapter siteData = new SqlDataAdapter(strSql, conStr);
             siteData.Fill(buDataSet, strTableName);
             // Only keys[0] is set, so backup_set_id alone forms the primary key that DataView.Find
@@ -64,6 +69,7 @@ namespace BelmeRex.XBackup
 
             try
             {
+                conn.Open();
                 // Always inspects Rows[1] and deletes it while it is a log backup, so the first
                 // row is kept and log rows right after it are removed until another type appears.
                 for (int i = 1; i < c; i++)

@@ -316,7 +316,7 @@ namespace BelmeRex.XBackup
 			All_ds = new DataSet();
             // Rows are matched on the backup set name, which is the book's database name followed
             // by "备份".
-            All_ds.Merge(da.DataSetLoad("backupset", "select backup_set_id,backupmediafamily.physical_device_name,backup_start_date,position,backup_size,Type,0 As IsSelected from backupset left join backupmediafamily on backupset.media_set_id = backupmediafamily.media_set_id   where [Name] = '" + siteSettingDataBase + "' ", host, password));
+            All_ds.Merge(da.DataSetLoad("backupset", "select backup_set_id,backupmediafamily.physical_device_name,backup_start_date,position,backup_size,Type,0 As IsSelected from backupset left join backupmediafamily on backupset.media_set_id = backupmediafamily.media_set_id   where [Name] = '" + siteSettingDataBase + "' order by backupset.backup_set_id", host, password));
 			RestoreDataview dv = new RestoreDataview();
             // Only full backups ('D') are shown here, so this grid offers one full restore point
             // at a time.
@@ -333,7 +333,7 @@ namespace BelmeRex.XBackup
                 string siteSettingDataBase = QuoteLiteral(this.databaseName + "备份");
                 File_ds = new DataSet();
                 RestoreAccess da = new RestoreAccess();
-                File_ds.Merge(da.DataSetLoad("backupset", "select backup_set_id,backupmediafamily.physical_device_name,backup_start_date,position,backup_size,Type,0 As IsSelected from backupset left join backupmediafamily on backupset.media_set_id = backupmediafamily.media_set_id  where [Name] = '" + siteSettingDataBase + "'", host, password));
+                File_ds.Merge(da.DataSetLoad("backupset", "select backup_set_id,backupmediafamily.physical_device_name,backup_start_date,position,backup_size,Type,0 As IsSelected from backupset left join backupmediafamily on backupset.media_set_id = backupmediafamily.media_set_id  where [Name] = '" + siteSettingDataBase + "' order by backupset.backup_set_id", host, password));
                 RestoreDataview dv = new RestoreDataview();
                 File_dv = dv.LoadFileDataView(File_ds, "");
                 // Assumes the view is sorted by backup_set_id with a 'D' filter, so the last row
@@ -532,8 +532,8 @@ namespace BelmeRex.XBackup
 			
 			this.Cursor = Cursors.WaitCursor;
 			DataView dv = new DataView(ds.Tables["backupset"]);
-			// Rows run in the view's default order, which follows the order they were loaded, not
-			// the sorted grid view; the chain must run full backup first.
+			// Rows run in the view's default order, which follows the order they were loaded: the
+			// query orders them by backup_set_id, so the chain runs full backup first.
 			dv.RowFilter = "IsRestore = 1";
 			if (dv.Count == 0)
 			{
@@ -559,9 +559,9 @@ namespace BelmeRex.XBackup
 					{
 						string Position = dv[i]["Position"].ToString();
 
-						// Backslashes are doubled before the existence check and before the path
-						// goes into the SQL literal.
-						string physical_device_name = dv[i]["physical_device_name"].ToString().Replace("\\", "\\\\");
+						// The path is checked and restored from as the server recorded it; a T-SQL
+						// literal takes backslashes as they are.
+						string physical_device_name = dv[i]["physical_device_name"].ToString();
 						if (System.IO.File.Exists(physical_device_name) == false)
 						{
 							MessageBox.Show("备份文件" + Position + "不存在", "提示", MessageBoxButtons.OK, MessageBoxIcon.Information); 
@@ -593,7 +593,6 @@ namespace BelmeRex.XBackup
 					
 					}
 					wait.Close();
-					sql.DisConnect();
 					this.Cursor = Cursors.Default;
                     MessageBox.Show("账套：(" + this.databaseName + ")" + this.remark + "恢复完成", "提示", MessageBoxButtons.OK, MessageBoxIcon.Information); 
 					this.DialogResult = DialogResult.OK;
@@ -601,13 +600,15 @@ namespace BelmeRex.XBackup
 				catch (Exception ee)
 				{
 					
-					// Rethrowing with "throw ee" resets the stack trace to this line; the finally
-					// block still closes the wait window.
-					throw ee;
+					// A failed step is shown here, so btnOK_Click goes on to enable the form again.
+					wait.Close();
+					this.Cursor = Cursors.Default;
+					MessageBox.Show("恢复失败：" + ee.Message, "提示", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
 				}
 				finally
 				{
 					wait.Close();
+					sql.DisConnect();
 
 					this.Cursor = Cursors.Default;
 				}

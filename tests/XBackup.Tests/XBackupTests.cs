@@ -222,6 +222,33 @@ namespace XBackup.Tests
         }
 
         [Fact]
+        public void FailedRestoreIsShownAndLeavesTheDialogEnabled()
+        {
+            string bak = Path.Combine(book.Folder, Book.Name + ".bak");
+            bool enabled = false;
+            File.Move(bak, bak + ".keep");
+            List<string> texts;
+            try
+            {
+                File.WriteAllText(bak, "");   // a damaged backup file: the server's restore fails
+                texts = Restore(f =>
+                {
+                    Tick(Grid(f, "All_C1Grid"), 0);
+                    try { MessageBoxWatcher.Find<Button>(f, "btnOK").PerformClick(); }
+                    finally { enabled = f.Enabled; f.Enabled = true; }   // a disabled dialog does not close
+                });
+            }
+            finally
+            {
+                File.Delete(bak);
+                File.Move(bak + ".keep", bak);
+            }
+            Assert.Single(texts);
+            Assert.StartsWith("恢复失败：", texts[0]);
+            Assert.True(enabled);
+        }
+
+        [Fact]
         public void OkWithNothingTickedRestoresNothing()
         {
             book.Add("z");
