@@ -70,15 +70,15 @@ namespace BelmeRex.XBackup
             try
             {
                 conn.Open();
-                // Always inspects Rows[1] and deletes it while it is a log backup, so the first
-                // row is kept and log rows right after it are removed until another type appears.
+                // Deletes Rows[0] while it is a log backup, so log rows before the first other
+                // type are removed and at least one row is kept.
                 for (int i = 1; i < c; i++)
                 {
-                    if (buDataSet.Tables["backupset"].Rows[1]["Type"].ToString() == "L")
+                    if (buDataSet.Tables["backupset"].Rows[0]["Type"].ToString() == "L")
                     {
-                        buDataSet.Tables["backupset"].Rows[1].Delete();
+                        buDataSet.Tables["backupset"].Rows[0].Delete();
                         // AcceptChanges removes the deleted row at once, so the next row moves up
-                        // into index 1.
+                        // into index 0.
                         buDataSet.AcceptChanges();
                     }
                     else

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
 using System.Data.SqlClient;
 using System.Drawing;
 using System.IO;
@@ -173,6 +174,17 @@ namespace XBackup.Tests
             Assert.Equal("完全备份,完全备份", all);
             Assert.Equal("完全备份,日志备份,增量备份,日志备份", chain);
             Assert.StartsWith(allIds.Split(',')[1] + ",", chainIds);
+        }
+
+        [Fact]
+        public void ALogRightAfterTheFirstBackupIsLoaded()
+        {
+            // the book's backups from its second full on: full, log, differential, log
+            DataSet ds = new RestoreAccess().DataSetLoad("backupset", "select backup_set_id,Type from backupset where [Name] = 'XBook备份' and backup_set_id > (select min(backup_set_id) from backupset where [Name] = 'XBook备份') order by backup_set_id", book.Host, Book.Password);
+            string types = "";
+            foreach (DataRow r in ds.Tables["backupset"].Rows)
+                types += r["Type"];
+            Assert.Equal("DLIL", types);
         }
 
         [Fact]
