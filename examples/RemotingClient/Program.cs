@@ -1,4 +1,4 @@
-// Lists the server's account books and runs one query through 001's remoting proxies.
+// Lists the server's account books and runs one query through the WebServiceDataAccessRemotingObject remoting proxies.
 // RemotingClient.exe <server host:port> [account book [sql]]
 // An account book that is not listed yet is created on the server first.
 using System;

@@ -1,6 +1,6 @@
 // Stand-in for the remoting server BelmeRex.DataAccessRemotingObject: the abstract classes that carry the client
 // proxies' full type names. Mono's SOAP dispatch casts the server object to the client's type by name, so the
-// served classes derive from these, which declare every member 001's proxies call.
+// served classes derive from these, which declare every member the WebServiceDataAccessRemotingObject proxies call.
 using System;
 using System.Collections;
 using System.Data;

@@ -6,7 +6,7 @@ using System.Net.Sockets;
 
 /// <summary>
 /// Free loopback ports, and the remoting server stand-in (copied into RemotingServer/ beside the tests) started as its
-/// own mono process: its base classes share full names with 001's proxies. It stops when its standard input closes.
+/// own mono process: its base classes share full names with the WebServiceDataAccessRemotingObject proxies. It stops when its standard input closes.
 /// </summary>
 public static class StandInServers
 {

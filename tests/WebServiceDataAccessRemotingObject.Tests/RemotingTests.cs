@@ -3,7 +3,7 @@ using System.Data;
 using BelmeRex.WebServiceDataAccessRemotingObject;
 using Xunit;
 
-// 001's proxies against the remoting server stand-in, which works on the SQL Server stand-in.
+// the WebServiceDataAccessRemotingObject proxies against the remoting server stand-in, which works on the SQL Server stand-in.
 public class RemotingTests : IClassFixture<RemotingFixture>
 {
 	RemotingFixture f;
