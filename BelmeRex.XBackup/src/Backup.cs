@@ -204,14 +204,14 @@ namespace BelmeRex.XBackup
 		/// </summary>
 		private void BackupDataBase(string physical_device_name)
 		{
-			string siteSettingDataBase = RestoreDataBase.QuoteName(this.databaseName);
+			string quotedDatabaseName = RestoreDataBase.QuoteName(this.databaseName);
 			string backupSql = " to disk = '" + RestoreDataBase.QuoteLiteral(physical_device_name) + "' with ";
 			if (Log_Enable.Checked)
-				backupSql = "use master backup log " + siteSettingDataBase + backupSql;
+				backupSql = "use master backup log " + quotedDatabaseName + backupSql;
 			else if (Differential_Enable.Checked)
-				backupSql = "use master backup database " + siteSettingDataBase + backupSql + "differential, ";
+				backupSql = "use master backup database " + quotedDatabaseName + backupSql + "differential, ";
 			else
-				backupSql = "use master backup database " + siteSettingDataBase + backupSql;
+				backupSql = "use master backup database " + quotedDatabaseName + backupSql;
 			backupSql += "name = '" + RestoreDataBase.QuoteLiteral(this.databaseName + "备份") + "'";
 
 			this.Cursor = Cursors.WaitCursor;

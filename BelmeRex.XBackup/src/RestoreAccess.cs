@@ -35,8 +35,8 @@ namespace BelmeRex.XBackup
 
             // The adapter opens its own connection from conStr; conn is opened in the try below,
             // so the finally always closes it.
-            SqlDataAdapter siteData = new SqlDataAdapter(strSql, conStr);
-            siteData.Fill(buDataSet, strTableName);
+            SqlDataAdapter adapter = new SqlDataAdapter(strSql, conStr);
+            adapter.Fill(buDataSet, strTableName);
             // Only keys[0] is set, so backup_set_id alone forms the primary key that DataView.Find
             // relies on later.
             DataColumn[] keys = new DataColumn[10];

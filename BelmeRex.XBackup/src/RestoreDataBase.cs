@@ -159,7 +159,7 @@ namespace BelmeRex.XBackup
             this.All_Enable.Size = new System.Drawing.Size(80, 24);
             this.All_Enable.TabIndex = 3;
             this.All_Enable.Text = "完全恢复";
-            this.All_Enable.CheckedChanged += new System.EventHandler(this.All_Restore_CheckedChanged);
+            this.All_Enable.CheckedChanged += new System.EventHandler(this.All_Enable_CheckedChanged);
             // 
             // File_Enable
             // 
@@ -168,7 +168,7 @@ namespace BelmeRex.XBackup
             this.File_Enable.Size = new System.Drawing.Size(88, 24);
             this.File_Enable.TabIndex = 4;
             this.File_Enable.Text = "文件组恢复";
-            this.File_Enable.CheckedChanged += new System.EventHandler(this.File_Panel_CheckedChanged);
+            this.File_Enable.CheckedChanged += new System.EventHandler(this.File_Enable_CheckedChanged);
             // 
             // All_panel
             // 
@@ -257,7 +257,7 @@ namespace BelmeRex.XBackup
             this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedSingle;
             this.Name = "RestoreDataBase";
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
-            this.Load += new System.EventHandler(this.Form1_Load);
+            this.Load += new System.EventHandler(this.RestoreDataBase_Load);
             ((System.ComponentModel.ISupportInitialize)(this.File_C1Grid)).EndInit();
             this.File_Panel.ResumeLayout(false);
             this.All_panel.ResumeLayout(false);
@@ -286,7 +286,7 @@ namespace BelmeRex.XBackup
 			return "[" + (value ?? "").Replace("]", "]]") + "]";
 		}
 
-		private void Form1_Load(object sender, System.EventArgs e)
+		private void RestoreDataBase_Load(object sender, System.EventArgs e)
 		{
 			label2.Text = "账套：（"+this.databaseName+"）"+this.remark;
 			SetC1DataGrid setColumn = new SetC1DataGrid();
@@ -311,12 +311,12 @@ namespace BelmeRex.XBackup
 		}
 		private void InitialAll_Restore()
 		{
-			string siteSettingDataBase = QuoteLiteral(this.databaseName + "备份");
+			string backupSetName = QuoteLiteral(this.databaseName + "备份");
 			RestoreAccess da = new RestoreAccess();
 			All_ds = new DataSet();
             // Rows are matched on the backup set name, which is the book's database name followed
             // by "备份".
-            All_ds.Merge(da.DataSetLoad("backupset", "select backup_set_id,backupmediafamily.physical_device_name,backup_start_date,position,backup_size,Type,0 As IsSelected from backupset left join backupmediafamily on backupset.media_set_id = backupmediafamily.media_set_id   where [Name] = '" + siteSettingDataBase + "' order by backupset.backup_set_id", host, password));
+            All_ds.Merge(da.DataSetLoad("backupset", "select backup_set_id,backupmediafamily.physical_device_name,backup_start_date,position,backup_size,Type,0 As IsSelected from backupset left join backupmediafamily on backupset.media_set_id = backupmediafamily.media_set_id   where [Name] = '" + backupSetName + "' order by backupset.backup_set_id", host, password));
 			RestoreDataview dv = new RestoreDataview();
             // Only full backups ('D') are shown here, so this grid offers one full restore point
             // at a time.
@@ -330,10 +330,10 @@ namespace BelmeRex.XBackup
 		{
             try
             {
-                string siteSettingDataBase = QuoteLiteral(this.databaseName + "备份");
+                string backupSetName = QuoteLiteral(this.databaseName + "备份");
                 File_ds = new DataSet();
                 RestoreAccess da = new RestoreAccess();
-                File_ds.Merge(da.DataSetLoad("backupset", "select backup_set_id,backupmediafamily.physical_device_name,backup_start_date,position,backup_size,Type,0 As IsSelected from backupset left join backupmediafamily on backupset.media_set_id = backupmediafamily.media_set_id  where [Name] = '" + siteSettingDataBase + "' order by backupset.backup_set_id", host, password));
+                File_ds.Merge(da.DataSetLoad("backupset", "select backup_set_id,backupmediafamily.physical_device_name,backup_start_date,position,backup_size,Type,0 As IsSelected from backupset left join backupmediafamily on backupset.media_set_id = backupmediafamily.media_set_id  where [Name] = '" + backupSetName + "' order by backupset.backup_set_id", host, password));
                 RestoreDataview dv = new RestoreDataview();
                 File_dv = dv.LoadFileDataView(File_ds, "");
                 // Assumes the view is sorted by backup_set_id with a 'D' filter, so the last row
@@ -358,16 +358,16 @@ namespace BelmeRex.XBackup
 			{
 				if (e.ColIndex == 0)
 				{
-					bool flag = Convert.ToBoolean(File_C1Grid.Columns[0].CellText(File_C1Grid.Row));
+					bool restoreChecked = Convert.ToBoolean(File_C1Grid.Columns[0].CellText(File_C1Grid.Row));
 					int bu_Set_ID = Convert.ToInt32(File_C1Grid.Columns["backup_set_id"].CellText(File_C1Grid.Row));
 					// Find works because the view is sorted on backup_set_id; it returns -1 when
 					// the id is not in the view.
 					int rowNumber = File_dv.Find(bu_Set_ID);
 					
-					bool flag2 = true;
+					bool keepLogs = true;
 					this.BindingContext[File_dv].Position = rowNumber;
 					DataRowView rowView = (DataRowView) this.BindingContext[File_dv].Current;
-					if (flag == true)
+					if (restoreChecked == true)
 					{
 						if (rowView["MyType"].ToString() == "完全备份")
 						{
@@ -382,22 +382,22 @@ namespace BelmeRex.XBackup
 							{
 								if (i == rowNumber)
 								{
-									flag2 = true;
+									keepLogs = true;
 									
 								}
 								else
 								{  
-									// flag2 turns false after an incremental other than the chosen
+									// keepLogs turns false after an incremental other than the chosen
 									// one, so logs from that point are cleared until the chosen
 									// row sets it back to true.
-									if (File_dv[i]["MyType"].ToString() == "日志备份" && flag2 == false)  
+									if (File_dv[i]["MyType"].ToString() == "日志备份" && keepLogs == false)  
 									{
 										File_dv[i]["IsRestore"] = false;
 									}
 									if (File_dv[i]["MyType"].ToString() == "增量备份")
 									{
 										File_dv[i]["IsRestore"] = false;
-										flag2 = false;
+										keepLogs = false;
 									}
 								}
 							}
@@ -508,7 +508,7 @@ namespace BelmeRex.XBackup
 			}
 		}
 
-		private void File_Panel_CheckedChanged(object sender, System.EventArgs e)
+		private void File_Enable_CheckedChanged(object sender, System.EventArgs e)
 		{
 			File_Panel.Visible = ((RadioButton) sender).Checked;
 		}
@@ -544,7 +544,7 @@ namespace BelmeRex.XBackup
 			else
 			{
 				
-				string siteSettingDataBase = QuoteName(this.databaseName);
+				string quotedDatabaseName = QuoteName(this.databaseName);
 				Wait wait = new Wait();
                 wait.ShowText = "账套：(" + this.databaseName + ")" + this.remark + " 正在恢复中，请稍侯......";
 				wait.Show();
@@ -581,12 +581,12 @@ namespace BelmeRex.XBackup
 							case("增量备份"):
 								// Full and incremental backups both use RESTORE DATABASE; FILE
 								// picks the backup set inside the device by its position.
-								restoreSql = "use master restore database " + siteSettingDataBase + " from disk  = '" + QuoteLiteral(physical_device_name) + "'  with " + restoreType + ", file =" + Position + "";
+								restoreSql = "use master restore database " + quotedDatabaseName + " from disk  = '" + QuoteLiteral(physical_device_name) + "'  with " + restoreType + ", file =" + Position + "";
 								sql.Databases.Item("master", "sa").ExecuteWithResults(restoreSql, 0);
 								
 								break;
 							case("日志备份"):
-                                restoreSql = "use master restore log " + siteSettingDataBase + " from disk  = '" + QuoteLiteral(physical_device_name) + "'  with " + restoreType + ", file =" + Position + "";
+                                restoreSql = "use master restore log " + quotedDatabaseName + " from disk  = '" + QuoteLiteral(physical_device_name) + "'  with " + restoreType + ", file =" + Position + "";
 								sql.Databases.Item("master", "sa").ExecuteWithResults(restoreSql, 0);
 								break;
 						}
@@ -618,7 +618,7 @@ namespace BelmeRex.XBackup
 		}
 
 		
-		private void All_Restore_CheckedChanged(object sender, System.EventArgs e)
+		private void All_Enable_CheckedChanged(object sender, System.EventArgs e)
 		{
 			All_panel.Visible = ((RadioButton) sender).Checked;
 		}

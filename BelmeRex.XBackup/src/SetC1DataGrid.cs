@@ -17,12 +17,12 @@ namespace BelmeRex.XBackup
         /// </summary>
         public C1.Win.C1TrueDBGrid.C1TrueDBGrid SetTrueDBGrid(C1.Win.C1TrueDBGrid.C1TrueDBGrid BaseDataGrid,DataSet ds)
         {
-            C1.Win.C1TrueDBGrid.C1DataColumn MYColumnDate = new C1.Win.C1TrueDBGrid.C1DataColumn();
-            C1.Win.C1TrueDBGrid.C1DataColumn MycolIsSelected = new C1.Win.C1TrueDBGrid.C1DataColumn();
+            C1.Win.C1TrueDBGrid.C1DataColumn MyColumnDate = new C1.Win.C1TrueDBGrid.C1DataColumn();
+            C1.Win.C1TrueDBGrid.C1DataColumn MyColumnRestore = new C1.Win.C1TrueDBGrid.C1DataColumn();
             C1.Win.C1TrueDBGrid.C1DataColumn MyColumnSize = new C1.Win.C1TrueDBGrid.C1DataColumn();
             C1.Win.C1TrueDBGrid.C1DataColumn MyColumnType = new C1.Win.C1TrueDBGrid.C1DataColumn();
             C1.Win.C1TrueDBGrid.C1DataColumn MyColumnId = new C1.Win.C1TrueDBGrid.C1DataColumn();
-            C1.Win.C1TrueDBGrid.C1DataColumn MyReturnSource = new C1.Win.C1TrueDBGrid.C1DataColumn();
+            C1.Win.C1TrueDBGrid.C1DataColumn MyColumnRestoreFrom = new C1.Win.C1TrueDBGrid.C1DataColumn();
             C1.Win.C1TrueDBGrid.C1DataColumn MyIsSelected = new C1.Win.C1TrueDBGrid.C1DataColumn();
             // Dropping any earlier columns lets this method be called again on the same grid
             // without duplicating them.
@@ -33,15 +33,15 @@ namespace BelmeRex.XBackup
             BaseDataGrid.RowDivider.Color = Color.FromArgb(198, 195, 198);
             // The order of these Add calls is the left-to-right column order: the restore checkbox
             // first, then date, size, type, the hidden Id, source and the hidden IsSelected.
-            BaseDataGrid.Columns.Add(MycolIsSelected);
-            BaseDataGrid.Columns.Add(MYColumnDate);
+            BaseDataGrid.Columns.Add(MyColumnRestore);
+            BaseDataGrid.Columns.Add(MyColumnDate);
             BaseDataGrid.Columns.Add(MyColumnSize);
             BaseDataGrid.Columns.Add(MyColumnType);
             BaseDataGrid.Columns.Add(MyColumnId);
-            BaseDataGrid.Columns.Add(MyReturnSource);
+            BaseDataGrid.Columns.Add(MyColumnRestoreFrom);
             BaseDataGrid.Columns.Add(MyIsSelected);
-            MYColumnDate.Caption = "备份日期";
-            MYColumnDate.DataField = "backup_start_date";
+            MyColumnDate.Caption = "备份日期";
+            MyColumnDate.DataField = "backup_start_date";
             // Display columns are looked up by the caption text set just above, so renaming a
             // Caption means changing every matching indexer string too.
             BaseDataGrid.Splits[0].DisplayColumns["备份日期"].Visible = true;
@@ -50,10 +50,10 @@ namespace BelmeRex.XBackup
             BaseDataGrid.Splits[0].DisplayColumns["备份日期"].Style.HorizontalAlignment = C1.Win.C1TrueDBGrid.AlignHorzEnum.Center;
             BaseDataGrid.Splits[0].DisplayColumns["备份日期"].HeadingStyle.HorizontalAlignment = C1.Win.C1TrueDBGrid.AlignHorzEnum.Center;
 
-            MycolIsSelected.Caption = "还原";
-            MycolIsSelected.DefaultValue = "0";
-            MycolIsSelected.DataField = "IsRestore";
-            MycolIsSelected.ValueItems.Presentation = C1.Win.C1TrueDBGrid.PresentationEnum.CheckBox;
+            MyColumnRestore.Caption = "还原";
+            MyColumnRestore.DefaultValue = "0";
+            MyColumnRestore.DataField = "IsRestore";
+            MyColumnRestore.ValueItems.Presentation = C1.Win.C1TrueDBGrid.PresentationEnum.CheckBox;
             BaseDataGrid.Splits[0].DisplayColumns["还原"].Visible = true;
             BaseDataGrid.Splits[0].DisplayColumns["还原"].AllowFocus = true;
             // This is the only column left unlocked, so the restore checkbox is the one cell the
@@ -85,8 +85,8 @@ namespace BelmeRex.XBackup
             BaseDataGrid.Splits[0].DisplayColumns["类型"].Style.HorizontalAlignment = C1.Win.C1TrueDBGrid.AlignHorzEnum.Center;
             BaseDataGrid.Splits[0].DisplayColumns["类型"].HeadingStyle.HorizontalAlignment = C1.Win.C1TrueDBGrid.AlignHorzEnum.Center;
 
-            MyReturnSource.Caption = "还原自";
-            MyReturnSource.DataField = "physical_device_name";
+            MyColumnRestoreFrom.Caption = "还原自";
+            MyColumnRestoreFrom.DataField = "physical_device_name";
             BaseDataGrid.Splits[0].DisplayColumns["还原自"].Visible = true;
             BaseDataGrid.Splits[0].DisplayColumns["还原自"].Width = 265;
             BaseDataGrid.Splits[0].DisplayColumns["还原自"].Locked = true;
