@@ -30,9 +30,9 @@ namespace BelmeRex.Sys
 			if(Name != null) Name = Name.Trim();
 			try
 			{
-				DataSet InitDs = new DataSet();
-				InitDs.ReadXml(FileName,System.Data.XmlReadMode.ReadSchema);
-				if(!InitDs.Tables.Contains("Flow"))
+				DataSet flowDs = new DataSet();
+				flowDs.ReadXml(FileName,System.Data.XmlReadMode.ReadSchema);
+				if(!flowDs.Tables.Contains("Flow"))
 				{
 					MessageBox.Show("GSPFlowControl.xml文件中不包含表Flow","提示",MessageBoxButtons.OK,MessageBoxIcon.Information);
 					Cursor.Current = Cursors.Default;
@@ -40,7 +40,7 @@ namespace BelmeRex.Sys
 				}
                 
 				//遍历每一行语句
-				foreach(DataRow r in InitDs.Tables["Flow"].Rows)
+				foreach(DataRow r in flowDs.Tables["Flow"].Rows)
 				{
 					if(r["ExecAfterAcc"].GetType() != typeof(System.DBNull))
 					{
@@ -55,8 +55,8 @@ namespace BelmeRex.Sys
 					CurrentExec = true;
 					if(r["Condition"] != null && r["Condition"].GetType()!= typeof(System.DBNull) && r["Condition"].ToString().Trim()!="")
 					{
-						string orysql = r["Condition"].ToString().Trim();
-						retobj = XFormYaccClass.Parse(orysql,bf);
+						string condition = r["Condition"].ToString().Trim();
+						retobj = XFormYaccClass.Parse(condition,bf);
 						if(retobj != null && retobj.GetType() == typeof(System.Boolean)) CurrentExec = System.Convert.ToBoolean(retobj);
 					}
 					if(CurrentExec)
@@ -65,8 +65,8 @@ namespace BelmeRex.Sys
 						{
 							if(r["Action"] != null && r["Action"].GetType()!= typeof(System.DBNull) && r["Action"].ToString().Trim()!="")
 							{
-								string orysql = r["Action"].ToString().Trim();
-								retobj = XFormYaccClass.Parse(orysql,bf);
+								string action = r["Action"].ToString().Trim();
+								retobj = XFormYaccClass.Parse(action,bf);
 								if(retobj != null && retobj.GetType() == typeof(System.Boolean)) 
 								{
 									ExecAfter = System.Convert.ToBoolean(retobj);
