@@ -1,4 +1,3 @@
-// Own code of Business.Sys: host name, remote connection test, date string and list helpers.
 using System;
 using System.Collections;
 

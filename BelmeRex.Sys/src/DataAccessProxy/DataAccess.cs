@@ -1,4 +1,3 @@
-// Own code of BelmeRex.DataAccessProxy: data access through the remoting proxy of the current server.
 using System;
 using System.Data;
 using RemoteDataAccess = BelmeRex.WebServiceDataAccessRemotingObject.DataAccess;

@@ -1,4 +1,3 @@
-// Own code of BelmeRex.DataAccessProxy: which server the data access objects talk to.
 using System;
 using System.Configuration;
 
