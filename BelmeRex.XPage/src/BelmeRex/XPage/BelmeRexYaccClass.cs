@@ -1048,25 +1048,25 @@ namespace BelmeRex.XPage
 
 		private object TypeConvert(Type Typ,object obj)
 		{
-			lock (typeof(Registry))
+			lock (typeof(TypeCodeTable))
 			{
-				if (Registry.Entries == null)
+				if (TypeCodeTable.Entries == null)
 				{
-					Registry.Entries = new Hashtable(30,(float)0.5);
-					Registry.Entries.Add("System.Byte",0);
-					Registry.Entries.Add("System.SByte",1);
-					Registry.Entries.Add("System.Int16",2);
-					Registry.Entries.Add("System.Int32",3);
-					Registry.Entries.Add("System.Int64",4);
-					Registry.Entries.Add("System.UInt16",5);
-					Registry.Entries.Add("System.UInt32",6);
-					Registry.Entries.Add("System.UInt64",7);
-					Registry.Entries.Add("System.decimal",8);
-					Registry.Entries.Add("System.Single",9);	
-					Registry.Entries.Add("System.Double",10);	
-					Registry.Entries.Add("System.Boolean",11);	
-					Registry.Entries.Add("System.String",12);	
-					Registry.Entries.Add("System.DateTime",13);	
+					TypeCodeTable.Entries = new Hashtable(30,(float)0.5);
+					TypeCodeTable.Entries.Add("System.Byte",0);
+					TypeCodeTable.Entries.Add("System.SByte",1);
+					TypeCodeTable.Entries.Add("System.Int16",2);
+					TypeCodeTable.Entries.Add("System.Int32",3);
+					TypeCodeTable.Entries.Add("System.Int64",4);
+					TypeCodeTable.Entries.Add("System.UInt16",5);
+					TypeCodeTable.Entries.Add("System.UInt32",6);
+					TypeCodeTable.Entries.Add("System.UInt64",7);
+					TypeCodeTable.Entries.Add("System.decimal",8);
+					TypeCodeTable.Entries.Add("System.Single",9);	
+					TypeCodeTable.Entries.Add("System.Double",10);	
+					TypeCodeTable.Entries.Add("System.Boolean",11);	
+					TypeCodeTable.Entries.Add("System.String",12);	
+					TypeCodeTable.Entries.Add("System.DateTime",13);	
 				}
 			}
 
@@ -1074,9 +1074,9 @@ namespace BelmeRex.XPage
 				return null;
 
 			string sType = Typ.ToString();
-			if (Registry.Entries[sType] == null)
+			if (TypeCodeTable.Entries[sType] == null)
 				return obj;
-			switch((int)Registry.Entries[sType])
+			switch((int)TypeCodeTable.Entries[sType])
 			{
 				case 0:	
 					return (decimal)((byte)obj);
@@ -1097,9 +1097,9 @@ namespace BelmeRex.XPage
 				case 8:
 					return (decimal)obj;
 				case 9:
-					return (decimal)(float)((float)obj);
+					return (decimal)(float)obj;
 				case 10:
-					return (decimal)(double)((double)obj);
+					return (decimal)(double)obj;
 				case 11:
 					return (bool)obj;
 				case 12:
