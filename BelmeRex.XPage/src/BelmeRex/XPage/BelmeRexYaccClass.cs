@@ -1178,7 +1178,7 @@ namespace BelmeRex.XPage
 			if(MainForm.PageName == strFormName)
 				return MainForm;
 			else if(MainForm.ParentPage != null && MainForm.ParentPage.PageName == strFormName)
-				return (XPage)MainForm.ParentPage;				
+				return MainForm.ParentPage;				
 
 			return null;
 		}
@@ -1239,7 +1239,7 @@ namespace BelmeRex.XPage
 		/// <returns></returns>
 		private object GetControl(System.Web.UI.Control CrtObj, string strCrlName)
 		{
-			return (Control)CrtObj.FindControl(strCrlName);
+			return CrtObj.FindControl(strCrlName);
 		}
 
 		/// <summary>
@@ -2644,7 +2644,7 @@ namespace BelmeRex.XPage
 			XPage tForm = GetForm((string)se2.Value);				
 			if (tForm == null)	return returnSE;
 
-			returnSE.Value = GetControlProperty(tForm,((Control)tForm).ID,strProp1);
+			returnSE.Value = GetControlProperty(tForm,tForm.ID,strProp1);
 			return returnSE;
 		}
 
@@ -2745,7 +2745,7 @@ namespace BelmeRex.XPage
 				setAbort();
 				return returnSE;
 			}
-			object obj = (XPage)GetForm((string)se2.Value);
+			object obj = GetForm((string)se2.Value);
 			if (obj != null)
 				returnSE.Value = ((XPage)obj).DataSet;
 			return returnSE;
@@ -3139,7 +3139,7 @@ namespace BelmeRex.XPage
 			object objRval = null;
 			try
 			{
-				DataRow dr = (DataRow)bfForm.DataSet.Tables[TableName].Rows[0];
+				DataRow dr = bfForm.DataSet.Tables[TableName].Rows[0];
 				if ( dr[FieldName].GetType() != typeof(DBNull) )
 					objRval = dr[FieldName];
 			}
@@ -3353,7 +3353,7 @@ namespace BelmeRex.XPage
 
 			object obj = GetControlObject((string)seFromeName.Value,(string)seControlName.Value);
 			if (obj == null)	return returnSE;
-			string strFromeTypeName = ((Type)obj.GetType()).Name;
+			string strFromeTypeName = obj.GetType().Name;
 			string propertyUpperName = BelmeRex.XmlControl.XmlControl.GetPropertyName(strFromeTypeName, 
 				(string)sePropertyName.Value); 
 			try
@@ -3481,7 +3481,7 @@ namespace BelmeRex.XPage
 					return null;
 				}
 
-				return (Control)dgcea.Item.FindControl(ColumnName);
+				return dgcea.Item.FindControl(ColumnName);
 			}
 			if (!IsDataColumnExpressionParse && !IsToSheetParse && !IsAddItem)
 			{
