@@ -108,9 +108,7 @@ namespace BelmeRex.XPage
 					}
 				}
 			}
-			string tRe = Sql.Replace("{","");
-			tRe = tRe.Replace("}","");
-			return tRe;
+			return Sql.Replace("{","").Replace("}","");
 		}
 
 		/// <summary>
@@ -1324,8 +1322,7 @@ namespace BelmeRex.XPage
 				return null;				
 			}
 
-			object obj = dgcea.Item.Cells[index].Controls[0];			
-			return obj;
+			return dgcea.Item.Cells[index].Controls[0];
 		}
 
 		/// <summary>
@@ -3076,8 +3073,7 @@ namespace BelmeRex.XPage
 				setAbort();
 				return null;
 			}
-			object objRval = Convert.ToDecimal(bfForm.DataSet.Tables[TableName].Rows.Count);
-			return objRval;
+			return Convert.ToDecimal(bfForm.DataSet.Tables[TableName].Rows.Count);
 		}
 
 		/// <summary>
