@@ -799,11 +799,11 @@ namespace BelmeRex.XForm
 				{
 					dllName = XC.GetAssemblyName(strName);
 					string[] split = XC.GetQualified(Convert.ToString(seBY.Value)).Split('.');
-					string teachStyleName = split.Length >= 2 ? split[split.Length-2] + "." + split[split.Length-1] : null;
+					string classPropertyName = split.Length >= 2 ? split[split.Length-2] + "." + split[split.Length-1] : null;
 					strQualified = XC.GetQualified(strName);
-					if (dllName == null && teachStyleName != null && teachStyleName != strQualified)
-						dllName = XC.GetAssemblyName(teachStyleName);
-					strTip = "在文件FuncInfo.Txt中没有定义属性" + teachStyleName;
+					if (dllName == null && classPropertyName != null && classPropertyName != strQualified)
+						dllName = XC.GetAssemblyName(classPropertyName);
+					strTip = "在文件FuncInfo.Txt中没有定义属性" + classPropertyName;
 				}
 				else
 				{

@@ -2028,15 +2028,15 @@ namespace BelmeRex.XPage
 
 			string dllName = BelmeRex.XmlControl.XmlControl.GetAssemblyName(strQualified);
 			string PropertyName = BelmeRex.XmlControl.XmlControl.GetQualified((string)se.Value);
-			string teachStyleName = null;
+			string classPropertyName = null;
 			string[] split;
 			split = PropertyName.Split('.');
 			if (split.Length >= 2)
-				teachStyleName = split[split.Length-2] + "." + split[split.Length-1];
+				classPropertyName = split[split.Length-2] + "." + split[split.Length-1];
 			strQualified = BelmeRex.XmlControl.XmlControl.GetQualified(strQualified);
-			if (dllName == null && teachStyleName != strQualified )
+			if (dllName == null && classPropertyName != strQualified )
 			{
-				dllName = BelmeRex.XmlControl.XmlControl.GetAssemblyName(teachStyleName);
+				dllName = BelmeRex.XmlControl.XmlControl.GetAssemblyName(classPropertyName);
 			}
 
 			iType = InvokePropertyFormDLL(dllName, strQualified, returnSE);
@@ -2046,7 +2046,7 @@ namespace BelmeRex.XPage
 					setAbort();
 					break;
 				case -1:
-					this.ErrorMessage += "在文件FuncInfo.Txt中没有定义属性" + teachStyleName;
+					this.ErrorMessage += "在文件FuncInfo.Txt中没有定义属性" + classPropertyName;
 					this.setAbort();
 					break;
 			}
