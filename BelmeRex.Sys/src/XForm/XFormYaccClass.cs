@@ -864,7 +864,7 @@ namespace BelmeRex.XForm
 		{
 			string strMemberName = XC.GetLastName(Name);
 			MethodInfo mi;
-			object[] a = null;
+			object[] objArgs = null;
 			try
 			{
 				if (Param == null)
@@ -890,12 +890,12 @@ namespace BelmeRex.XForm
 						ErrorMessage = Tip + "找不到方法：" + Name + "()";
 						return -1;
 					}
-					a = GetArguments(mi, Param, Name, Tip);
-					if (a == null)	return 0;
+					objArgs = GetArguments(mi, Param, Name, Tip);
+					if (objArgs == null)	return 0;
 				}
 				if (!mi.IsStatic && obj == null)
 					obj = Activator.CreateInstance(t);
-				seBY.Value = mi.Invoke(mi.IsStatic ? null : obj, a);
+				seBY.Value = mi.Invoke(mi.IsStatic ? null : obj, objArgs);
 				if (IsNumerical(seBY.Value))
 					seBY.Value = Convert.ToDecimal(seBY.Value);
 			}
@@ -932,7 +932,7 @@ namespace BelmeRex.XForm
 		/// </summary>
 		private object[] GetArguments(MethodInfo mi, ArrayList Param, string Name, string Tip)
 		{
-			object[] strFromP = Param.ToArray();
+			object[] objParams = Param.ToArray();
 			foreach (ParameterInfo pi in mi.GetParameters())
 			{
 				if (pi.IsOut)
@@ -942,16 +942,16 @@ namespace BelmeRex.XForm
 				}
 				if (pi.ParameterType == typeof(object[]))
 				{
-					int b = pi.Position;
-					object[] a = new object[b+1];
-					object[] aSub = new object[Math.Max(strFromP.Length - b, 0)];
-					Array.Copy(strFromP, 0, a, 0, Math.Min(b, strFromP.Length));
-					Array.Copy(strFromP, Math.Min(b, strFromP.Length), aSub, 0, aSub.Length);
-					a[b] = aSub;
-					return a;
+					int iArrayPos = pi.Position;
+					object[] objArgs = new object[iArrayPos+1];
+					object[] objRest = new object[Math.Max(objParams.Length - iArrayPos, 0)];
+					Array.Copy(objParams, 0, objArgs, 0, Math.Min(iArrayPos, objParams.Length));
+					Array.Copy(objParams, Math.Min(iArrayPos, objParams.Length), objRest, 0, objRest.Length);
+					objArgs[iArrayPos] = objRest;
+					return objArgs;
 				}
 			}
-			return strFromP;
+			return objParams;
 		}
 		#endregion
 #endregion

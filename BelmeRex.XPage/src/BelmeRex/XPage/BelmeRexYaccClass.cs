@@ -2477,9 +2477,9 @@ namespace BelmeRex.XPage
 				ErrorMessage = Tip + "方法" + MethodName + "()是构造方法，因此不能调用";
 				return -1;
 			}
-			object[] strFromP; 
-			object[] a;
-			int b = -1;
+			object[] objParams; 
+			object[] objArgs;
+			int iArrayPos = -1;
 			ParameterInfo[] pis = mi.GetParameters();
 			foreach (ParameterInfo pi in pis)
 			{
@@ -2490,35 +2490,35 @@ namespace BelmeRex.XPage
 				}
 				if (pi.ParameterType.Name == "Object[]")
 				{
-					b = pi.Position;
+					iArrayPos = pi.Position;
 					break;
 				}
 			}
 			
 			#region 调用
-			strFromP = ParameterList.ToArray();
-			if (b >= 0)
+			objParams = ParameterList.ToArray();
+			if (iArrayPos >= 0)
 			{
-				a = new object[b+1];
-				if (b > 0)
+				objArgs = new object[iArrayPos+1];
+				if (iArrayPos > 0)
 				{
-					for (int i=0;i<b;i++)	a[i] = strFromP[i];
+					for (int i=0;i<iArrayPos;i++)	objArgs[i] = objParams[i];
 				}
-				object[] aSub = new object[strFromP.Length - b];
-				for (int i=b;i<strFromP.Length;i++)	
+				object[] objRest = new object[objParams.Length - iArrayPos];
+				for (int i=iArrayPos;i<objParams.Length;i++)	
 				{
-					aSub[i-b] = strFromP[i];	
+					objRest[i-iArrayPos] = objParams[i];	
 				}
-				a[b] = aSub;
+				objArgs[iArrayPos] = objRest;
 			}
-			else	a = strFromP;
+			else	objArgs = objParams;
 
 			if (mi.IsStatic)	oBy = null;
 			else	oBy = objForm;
 
 			try
 			{
-				objReturn = mi.Invoke(oBy,a);
+				objReturn = mi.Invoke(oBy,objArgs);
 			}
 			catch (TargetParameterCountException)
 			{
