@@ -1149,10 +1149,10 @@ namespace BelmeRex.XPage
 		/// <returns></returns>
 		private Type GetType(Type[] Types,string TypeFullName)
 		{
-			string stxtName = BelmeRex.XmlControl.XmlControl.GetLastName(TypeFullName);
+			string strTypeName = BelmeRex.XmlControl.XmlControl.GetLastName(TypeFullName);
 			foreach (Type t in Types)
 			{
-				if (stxtName == t.Name)	
+				if (strTypeName == t.Name)	
 				{
 					return t;
 				}
@@ -2066,7 +2066,7 @@ namespace BelmeRex.XPage
 			if (dllName == null)	return -1;
 
 			Type DLLType = null;
-			object objB_Attempt = null;
+			object objInstance = null;
 			string strError = "在动态链接库" + dllName + "中，";
 
 			Assembly assembly = BelmeRex.XmlControl.XmlControl.GetAssembly(dllName);
@@ -2086,7 +2086,7 @@ namespace BelmeRex.XPage
 
 			try
 			{
-				objB_Attempt = System.Activator.CreateInstance(DLLType);
+				objInstance = System.Activator.CreateInstance(DLLType);
 			}
 			catch (ArgumentNullException)
 			{
@@ -2114,7 +2114,7 @@ namespace BelmeRex.XPage
 				return 0;
 			}
 
-			return InvokeProperty(objB_Attempt,DLLType,PropertyName,seBY,strError);
+			return InvokeProperty(objInstance,DLLType,PropertyName,seBY,strError);
 		}
 
 		/// <summary>
@@ -2333,7 +2333,7 @@ namespace BelmeRex.XPage
 
 			Type DLLType = null;
 			MethodInfo mi = null;
-			object objB_Attempt = null;
+			object objInstance = null;
 			string strError = "在动态链接库" + dllName + "中，";
 
 			string strClassName = BelmeRex.XmlControl.XmlControl.GetPrefixName(MethodName);
@@ -2385,7 +2385,7 @@ namespace BelmeRex.XPage
 
 			try
 			{
-				objB_Attempt = System.Activator.CreateInstance(DLLType);
+				objInstance = System.Activator.CreateInstance(DLLType);
 			}
 			catch (ArgumentNullException)
 			{
@@ -2413,27 +2413,27 @@ namespace BelmeRex.XPage
 				return -1;
 			}
 
-			return InvokeMethod(objB_Attempt,DLLType,ParameterList,MethodName,strError,seBY);
+			return InvokeMethod(objInstance,DLLType,ParameterList,MethodName,strError,seBY);
 		}
 
 		/// <summary>
 		/// 对象函数运用函数
 		/// </summary>
-		/// <param name="objtxtForm">当前对象</param>
+		/// <param name="objForm">当前对象</param>
 		/// <param name="MethodName">函数名</param>
 		/// <param name="ParameterList">系统保留参数</param>
 		/// <param name="seBY">InvokeMethodFromObject的参数</param>
 		/// <returns>返回1成功；返回0失败；返回-1未找到，但可继续调用</returns>
-		private int InvokeMethodFromObject(object objtxtForm, string MethodName
+		private int InvokeMethodFromObject(object objForm, string MethodName
 			,ArrayList ParameterList,BelmeRexYaccStackElement seBY)
 		{
 			Type t = null;
 
-			if (objtxtForm == null)	return 0;
+			if (objForm == null)	return 0;
 
-			t = objtxtForm.GetType();
+			t = objForm.GetType();
 
-			return InvokeMethod(objtxtForm,t,ParameterList,MethodName,"在Form中，",seBY);
+			return InvokeMethod(objForm,t,ParameterList,MethodName,"在Form中，",seBY);
 		}
 
 		/// <summary>
