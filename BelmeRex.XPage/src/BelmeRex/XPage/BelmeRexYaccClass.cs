@@ -1911,10 +1911,10 @@ namespace BelmeRex.XPage
 			BelmeRexYaccStackElement se0 = (BelmeRexYaccStackElement)elementFromProduction(0);
 			SSLexLexeme le0 = se0.lexeme();
 			string strExpr = ConvertToString(le0.lexeme()).ToLower();
-			bool op;
-			if	(strExpr == "true")	op = true;
-			else	op = false;
-			se0.Value = op;
+			bool bValue;
+			if	(strExpr == "true")	bValue = true;
+			else	bValue = false;
+			se0.Value = bValue;
 			return se0;
 		}
 
