@@ -108,9 +108,7 @@ namespace BelmeRex.XPage
 					}
 				}
 			}
-			string tRe = Sql.Replace("{","");
-			tRe = tRe.Replace("}","");
-			return tRe;
+			return Sql.Replace("{","").Replace("}","");
 		}
 
 		/// <summary>
@@ -1048,25 +1046,25 @@ namespace BelmeRex.XPage
 
 		private object TypeConvert(Type Typ,object obj)
 		{
-			lock (typeof(Registry))
+			lock (typeof(TypeCodeTable))
 			{
-				if (Registry.Entries == null)
+				if (TypeCodeTable.Entries == null)
 				{
-					Registry.Entries = new Hashtable(30,(float)0.5);
-					Registry.Entries.Add("System.Byte",0);
-					Registry.Entries.Add("System.SByte",1);
-					Registry.Entries.Add("System.Int16",2);
-					Registry.Entries.Add("System.Int32",3);
-					Registry.Entries.Add("System.Int64",4);
-					Registry.Entries.Add("System.UInt16",5);
-					Registry.Entries.Add("System.UInt32",6);
-					Registry.Entries.Add("System.UInt64",7);
-					Registry.Entries.Add("System.decimal",8);
-					Registry.Entries.Add("System.Single",9);	
-					Registry.Entries.Add("System.Double",10);	
-					Registry.Entries.Add("System.Boolean",11);	
-					Registry.Entries.Add("System.String",12);	
-					Registry.Entries.Add("System.DateTime",13);	
+					TypeCodeTable.Entries = new Hashtable(30,(float)0.5);
+					TypeCodeTable.Entries.Add("System.Byte",0);
+					TypeCodeTable.Entries.Add("System.SByte",1);
+					TypeCodeTable.Entries.Add("System.Int16",2);
+					TypeCodeTable.Entries.Add("System.Int32",3);
+					TypeCodeTable.Entries.Add("System.Int64",4);
+					TypeCodeTable.Entries.Add("System.UInt16",5);
+					TypeCodeTable.Entries.Add("System.UInt32",6);
+					TypeCodeTable.Entries.Add("System.UInt64",7);
+					TypeCodeTable.Entries.Add("System.decimal",8);
+					TypeCodeTable.Entries.Add("System.Single",9);	
+					TypeCodeTable.Entries.Add("System.Double",10);	
+					TypeCodeTable.Entries.Add("System.Boolean",11);	
+					TypeCodeTable.Entries.Add("System.String",12);	
+					TypeCodeTable.Entries.Add("System.DateTime",13);	
 				}
 			}
 
@@ -1074,9 +1072,9 @@ namespace BelmeRex.XPage
 				return null;
 
 			string sType = Typ.ToString();
-			if (Registry.Entries[sType] == null)
+			if (TypeCodeTable.Entries[sType] == null)
 				return obj;
-			switch((int)Registry.Entries[sType])
+			switch((int)TypeCodeTable.Entries[sType])
 			{
 				case 0:	
 					return (decimal)((byte)obj);
@@ -1097,9 +1095,9 @@ namespace BelmeRex.XPage
 				case 8:
 					return (decimal)obj;
 				case 9:
-					return (decimal)(float)((float)obj);
+					return (decimal)(float)obj;
 				case 10:
-					return (decimal)(double)((double)obj);
+					return (decimal)(double)obj;
 				case 11:
 					return (bool)obj;
 				case 12:
@@ -1151,10 +1149,10 @@ namespace BelmeRex.XPage
 		/// <returns></returns>
 		private Type GetType(Type[] Types,string TypeFullName)
 		{
-			string stxtName = BelmeRex.XmlControl.XmlControl.GetLastName(TypeFullName);
+			string strTypeName = BelmeRex.XmlControl.XmlControl.GetLastName(TypeFullName);
 			foreach (Type t in Types)
 			{
-				if (stxtName == t.Name)	
+				if (strTypeName == t.Name)	
 				{
 					return t;
 				}
@@ -1178,7 +1176,7 @@ namespace BelmeRex.XPage
 			if(MainForm.PageName == strFormName)
 				return MainForm;
 			else if(MainForm.ParentPage != null && MainForm.ParentPage.PageName == strFormName)
-				return (XPage)MainForm.ParentPage;				
+				return MainForm.ParentPage;				
 
 			return null;
 		}
@@ -1239,7 +1237,7 @@ namespace BelmeRex.XPage
 		/// <returns></returns>
 		private object GetControl(System.Web.UI.Control CrtObj, string strCrlName)
 		{
-			return (Control)CrtObj.FindControl(strCrlName);
+			return CrtObj.FindControl(strCrlName);
 		}
 
 		/// <summary>
@@ -1324,8 +1322,7 @@ namespace BelmeRex.XPage
 				return null;				
 			}
 
-			object obj = dgcea.Item.Cells[index].Controls[0];			
-			return obj;
+			return dgcea.Item.Cells[index].Controls[0];
 		}
 
 		/// <summary>
@@ -1914,10 +1911,10 @@ namespace BelmeRex.XPage
 			BelmeRexYaccStackElement se0 = (BelmeRexYaccStackElement)elementFromProduction(0);
 			SSLexLexeme le0 = se0.lexeme();
 			string strExpr = ConvertToString(le0.lexeme()).ToLower();
-			bool op;
-			if	(strExpr == "true")	op = true;
-			else	op = false;
-			se0.Value = op;
+			bool bValue;
+			if	(strExpr == "true")	bValue = true;
+			else	bValue = false;
+			se0.Value = bValue;
 			return se0;
 		}
 
@@ -2031,15 +2028,15 @@ namespace BelmeRex.XPage
 
 			string dllName = BelmeRex.XmlControl.XmlControl.GetAssemblyName(strQualified);
 			string PropertyName = BelmeRex.XmlControl.XmlControl.GetQualified((string)se.Value);
-			string teachStyleName = null;
+			string classPropertyName = null;
 			string[] split;
 			split = PropertyName.Split('.');
 			if (split.Length >= 2)
-				teachStyleName = split[split.Length-2] + "." + split[split.Length-1];
+				classPropertyName = split[split.Length-2] + "." + split[split.Length-1];
 			strQualified = BelmeRex.XmlControl.XmlControl.GetQualified(strQualified);
-			if (dllName == null && teachStyleName != strQualified )
+			if (dllName == null && classPropertyName != strQualified )
 			{
-				dllName = BelmeRex.XmlControl.XmlControl.GetAssemblyName(teachStyleName);
+				dllName = BelmeRex.XmlControl.XmlControl.GetAssemblyName(classPropertyName);
 			}
 
 			iType = InvokePropertyFormDLL(dllName, strQualified, returnSE);
@@ -2049,7 +2046,7 @@ namespace BelmeRex.XPage
 					setAbort();
 					break;
 				case -1:
-					this.ErrorMessage += "在文件FuncInfo.Txt中没有定义属性" + teachStyleName;
+					this.ErrorMessage += "在文件FuncInfo.Txt中没有定义属性" + classPropertyName;
 					this.setAbort();
 					break;
 			}
@@ -2069,7 +2066,7 @@ namespace BelmeRex.XPage
 			if (dllName == null)	return -1;
 
 			Type DLLType = null;
-			object objB_Attempt = null;
+			object objInstance = null;
 			string strError = "在动态链接库" + dllName + "中，";
 
 			Assembly assembly = BelmeRex.XmlControl.XmlControl.GetAssembly(dllName);
@@ -2089,7 +2086,7 @@ namespace BelmeRex.XPage
 
 			try
 			{
-				objB_Attempt = System.Activator.CreateInstance(DLLType);
+				objInstance = System.Activator.CreateInstance(DLLType);
 			}
 			catch (ArgumentNullException)
 			{
@@ -2117,7 +2114,7 @@ namespace BelmeRex.XPage
 				return 0;
 			}
 
-			return InvokeProperty(objB_Attempt,DLLType,PropertyName,seBY,strError);
+			return InvokeProperty(objInstance,DLLType,PropertyName,seBY,strError);
 		}
 
 		/// <summary>
@@ -2336,7 +2333,7 @@ namespace BelmeRex.XPage
 
 			Type DLLType = null;
 			MethodInfo mi = null;
-			object objB_Attempt = null;
+			object objInstance = null;
 			string strError = "在动态链接库" + dllName + "中，";
 
 			string strClassName = BelmeRex.XmlControl.XmlControl.GetPrefixName(MethodName);
@@ -2388,7 +2385,7 @@ namespace BelmeRex.XPage
 
 			try
 			{
-				objB_Attempt = System.Activator.CreateInstance(DLLType);
+				objInstance = System.Activator.CreateInstance(DLLType);
 			}
 			catch (ArgumentNullException)
 			{
@@ -2416,27 +2413,27 @@ namespace BelmeRex.XPage
 				return -1;
 			}
 
-			return InvokeMethod(objB_Attempt,DLLType,ParameterList,MethodName,strError,seBY);
+			return InvokeMethod(objInstance,DLLType,ParameterList,MethodName,strError,seBY);
 		}
 
 		/// <summary>
 		/// 对象函数运用函数
 		/// </summary>
-		/// <param name="objtxtForm">当前对象</param>
+		/// <param name="objForm">当前对象</param>
 		/// <param name="MethodName">函数名</param>
 		/// <param name="ParameterList">系统保留参数</param>
 		/// <param name="seBY">InvokeMethodFromObject的参数</param>
 		/// <returns>返回1成功；返回0失败；返回-1未找到，但可继续调用</returns>
-		private int InvokeMethodFromObject(object objtxtForm, string MethodName
+		private int InvokeMethodFromObject(object objForm, string MethodName
 			,ArrayList ParameterList,BelmeRexYaccStackElement seBY)
 		{
 			Type t = null;
 
-			if (objtxtForm == null)	return 0;
+			if (objForm == null)	return 0;
 
-			t = objtxtForm.GetType();
+			t = objForm.GetType();
 
-			return InvokeMethod(objtxtForm,t,ParameterList,MethodName,"在Form中，",seBY);
+			return InvokeMethod(objForm,t,ParameterList,MethodName,"在Form中，",seBY);
 		}
 
 		/// <summary>
@@ -2480,9 +2477,9 @@ namespace BelmeRex.XPage
 				ErrorMessage = Tip + "方法" + MethodName + "()是构造方法，因此不能调用";
 				return -1;
 			}
-			object[] strFromP; 
-			object[] a;
-			int b = -1;
+			object[] objParams; 
+			object[] objArgs;
+			int iArrayPos = -1;
 			ParameterInfo[] pis = mi.GetParameters();
 			foreach (ParameterInfo pi in pis)
 			{
@@ -2493,35 +2490,35 @@ namespace BelmeRex.XPage
 				}
 				if (pi.ParameterType.Name == "Object[]")
 				{
-					b = pi.Position;
+					iArrayPos = pi.Position;
 					break;
 				}
 			}
 			
 			#region 调用
-			strFromP = ParameterList.ToArray();
-			if (b >= 0)
+			objParams = ParameterList.ToArray();
+			if (iArrayPos >= 0)
 			{
-				a = new object[b+1];
-				if (b > 0)
+				objArgs = new object[iArrayPos+1];
+				if (iArrayPos > 0)
 				{
-					for (int i=0;i<b;i++)	a[i] = strFromP[i];
+					for (int i=0;i<iArrayPos;i++)	objArgs[i] = objParams[i];
 				}
-				object[] aSub = new object[strFromP.Length - b];
-				for (int i=b;i<strFromP.Length;i++)	
+				object[] objRest = new object[objParams.Length - iArrayPos];
+				for (int i=iArrayPos;i<objParams.Length;i++)	
 				{
-					aSub[i-b] = strFromP[i];	
+					objRest[i-iArrayPos] = objParams[i];	
 				}
-				a[b] = aSub;
+				objArgs[iArrayPos] = objRest;
 			}
-			else	a = strFromP;
+			else	objArgs = objParams;
 
 			if (mi.IsStatic)	oBy = null;
 			else	oBy = objForm;
 
 			try
 			{
-				objReturn = mi.Invoke(oBy,a);
+				objReturn = mi.Invoke(oBy,objArgs);
 			}
 			catch (TargetParameterCountException)
 			{
@@ -2644,7 +2641,7 @@ namespace BelmeRex.XPage
 			XPage tForm = GetForm((string)se2.Value);				
 			if (tForm == null)	return returnSE;
 
-			returnSE.Value = GetControlProperty(tForm,((Control)tForm).ID,strProp1);
+			returnSE.Value = GetControlProperty(tForm,tForm.ID,strProp1);
 			return returnSE;
 		}
 
@@ -2745,7 +2742,7 @@ namespace BelmeRex.XPage
 				setAbort();
 				return returnSE;
 			}
-			object obj = (XPage)GetForm((string)se2.Value);
+			object obj = GetForm((string)se2.Value);
 			if (obj != null)
 				returnSE.Value = ((XPage)obj).DataSet;
 			return returnSE;
@@ -3076,8 +3073,7 @@ namespace BelmeRex.XPage
 				setAbort();
 				return null;
 			}
-			object objRval = Convert.ToDecimal(bfForm.DataSet.Tables[TableName].Rows.Count);
-			return objRval;
+			return Convert.ToDecimal(bfForm.DataSet.Tables[TableName].Rows.Count);
 		}
 
 		/// <summary>
@@ -3139,7 +3135,7 @@ namespace BelmeRex.XPage
 			object objRval = null;
 			try
 			{
-				DataRow dr = (DataRow)bfForm.DataSet.Tables[TableName].Rows[0];
+				DataRow dr = bfForm.DataSet.Tables[TableName].Rows[0];
 				if ( dr[FieldName].GetType() != typeof(DBNull) )
 					objRval = dr[FieldName];
 			}
@@ -3353,7 +3349,7 @@ namespace BelmeRex.XPage
 
 			object obj = GetControlObject((string)seFromeName.Value,(string)seControlName.Value);
 			if (obj == null)	return returnSE;
-			string strFromeTypeName = ((Type)obj.GetType()).Name;
+			string strFromeTypeName = obj.GetType().Name;
 			string propertyUpperName = BelmeRex.XmlControl.XmlControl.GetPropertyName(strFromeTypeName, 
 				(string)sePropertyName.Value); 
 			try
@@ -3481,7 +3477,7 @@ namespace BelmeRex.XPage
 					return null;
 				}
 
-				return (Control)dgcea.Item.FindControl(ColumnName);
+				return dgcea.Item.FindControl(ColumnName);
 			}
 			if (!IsDataColumnExpressionParse && !IsToSheetParse && !IsAddItem)
 			{
