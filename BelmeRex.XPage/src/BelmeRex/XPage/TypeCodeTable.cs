@@ -1,12 +1,13 @@
 namespace BelmeRex.XPage
 {
-/// <summary>
-/// Type full name -> the type code that BelmeRexYaccClass.TypeConvert switches on.
-/// </summary>
-class TypeCodeTable { 
 	/// <summary>
-	/// Null until assigned; one table shared across all requests.
+	/// Type full name -> the type code that BelmeRexYaccClass.TypeConvert switches on.
 	/// </summary>
-	internal static System.Collections.Hashtable Entries; 
-}
+	class TypeCodeTable
+	{
+		/// <summary>
+		/// Null until assigned; one table shared across all requests.
+		/// </summary>
+		internal static System.Collections.Hashtable Entries;
+	}
 }
