@@ -167,8 +167,8 @@ namespace BelmeRex.Sys
 				if (ValidateTableExist(DatabaseName,tablename))
 				{
 					object o=da.GetDBFieldValue(DatabaseName,"Select id From sysobjects Where Name ='"+tablename.Replace("'","''")+"' And xtype = 'U'"); 
-					int dbid=Convert.ToInt32(o);
-					o=da.GetDBFieldValue(DatabaseName,"Select Count(*) From syscolumns Where Name ='"+colname.Replace("'","''")+"' And id = "+dbid.ToString()); 
+					int tableid=Convert.ToInt32(o);
+					o=da.GetDBFieldValue(DatabaseName,"Select Count(*) From syscolumns Where Name ='"+colname.Replace("'","''")+"' And id = "+tableid.ToString()); 
 					if(o.ToString()=="1") return true;
 					MessageBox.Show("数据列"+colname+"在当前数据库结构中不存在","数据传输文件错误",MessageBoxButtons.OK,MessageBoxIcon.Information);
 					return false;
