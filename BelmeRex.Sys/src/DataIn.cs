@@ -104,8 +104,8 @@ namespace BelmeRex.Sys
 				}
 
 				string versionname=PipeDS.Tables["Version"].Rows[0][2].ToString().ToLower();
-				object a=da.GetDBFieldValue(DatabaseName,"Select top 1 VersionName From Version");
-				if (a==null || a.ToString().ToLower()!=versionname) 
+				object dbversion=da.GetDBFieldValue(DatabaseName,"Select top 1 VersionName From Version");
+				if (dbversion==null || dbversion.ToString().ToLower()!=versionname) 
 				{
 					MessageBox.Show("数据传输文件版本与当前数据库版本冲突", "提示", MessageBoxButtons.OK,MessageBoxIcon.Information);
 					return false;
@@ -118,8 +118,8 @@ namespace BelmeRex.Sys
 				}
 
 				string version=PipeDS.Tables["Version"].Rows[0][1].ToString();
-				a=da.GetDBFieldValue(DatabaseName,"Select top 1 Version From Version");
-				if (a==null || a.ToString()!=version) 
+				dbversion=da.GetDBFieldValue(DatabaseName,"Select top 1 Version From Version");
+				if (dbversion==null || dbversion.ToString()!=version) 
 				{
 					MessageBox.Show("数据传输文件版本与当前数据库版本冲突", "提示", MessageBoxButtons.OK,MessageBoxIcon.Information);
 					return false;
@@ -206,8 +206,8 @@ namespace BelmeRex.Sys
 						return false;
 					}
 					string domainname=PipeDS.Tables["Version"].Rows[0]["DomainName"].ToString();
-					object a=da.GetDBFieldValue(indatabase,"Select top 1 DomainName From Version");
-					if (a.ToString()==domainname) 
+					object dbdomainname=da.GetDBFieldValue(indatabase,"Select top 1 DomainName From Version");
+					if (dbdomainname.ToString()==domainname) 
 					{
 						MessageBox.Show("数据传输定义文件域名与当前数据库域名冲突", "提示", MessageBoxButtons.OK,MessageBoxIcon.Information);
 						return false;

@@ -81,16 +81,16 @@ namespace BelmeRex.Sys
 
 					if(PipeDS.Tables["Version"].Rows[0][2].GetType() == typeof(System.DBNull) ) { MessageBox.Show("数据传输文件版本定义错误","提示",MessageBoxButtons.OK,MessageBoxIcon.Information); return false; }
 					string pipeversionname = PipeDS.Tables["Version"].Rows[0][2].ToString();
-					object ariable = da.GetDBFieldValue(DatabaseName,"Select top 1 VersionName From Version");
-					if(ariable == null || ariable.ToString() != pipeversionname)
+					object dbversion = da.GetDBFieldValue(DatabaseName,"Select top 1 VersionName From Version");
+					if(dbversion == null || dbversion.ToString() != pipeversionname)
 					{
 						MessageBox.Show("数据传输文件版本与当前数据库版本冲突","提示",MessageBoxButtons.OK,MessageBoxIcon.Information);
 						return false;
 					}
 					if(PipeDS.Tables["Version"].Rows[0][1].GetType() == typeof(System.DBNull) ) { MessageBox.Show("数据传输文件版本定义错误","提示",MessageBoxButtons.OK,MessageBoxIcon.Information); return false; }
 					string pipeversion = PipeDS.Tables["Version"].Rows[0][1].ToString();
-					ariable = da.GetDBFieldValue(DatabaseName,"Select top 1 Version From Version");
-					if(ariable == null || ariable.ToString() != pipeversion)
+					dbversion = da.GetDBFieldValue(DatabaseName,"Select top 1 Version From Version");
+					if(dbversion == null || dbversion.ToString() != pipeversion)
 					{
 						MessageBox.Show("数据传输文件版本号与当前数据库版本号冲突","提示",MessageBoxButtons.OK,MessageBoxIcon.Information);
 						return false;
