@@ -169,10 +169,10 @@ namespace BelmeRex.Sys
 							}
 						}
 						//构造查询语句
-						string sql2 = this.GetTableSQL(maintablename,true,currenttempstr);
-						if(sql2 == null) return false;
+						string sql = this.GetTableSQL(maintablename,true,currenttempstr);
+						if(sql == null) return false;
 						//取当前表数据
-						if(!this.GetDataFromSQL(DatabaseName,"",maintablename,"","",sql2)) return false;
+						if(!this.GetDataFromSQL(DatabaseName,"",maintablename,"","",sql)) return false;
 						//遍历表及关系开始
 						sRelation = "";
 						if(!this.GetDataFromRelation(DatabaseName,maintablename,currentfilterstr)) return false;
