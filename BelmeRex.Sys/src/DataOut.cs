@@ -81,16 +81,16 @@ namespace BelmeRex.Sys
 
 					if(PipeDS.Tables["Version"].Rows[0][2].GetType() == typeof(System.DBNull) ) { MessageBox.Show("数据传输文件版本定义错误","提示",MessageBoxButtons.OK,MessageBoxIcon.Information); return false; }
 					string pipeversionname = PipeDS.Tables["Version"].Rows[0][2].ToString();
-					object ariable = da.GetDBFieldValue(DatabaseName,"Select top 1 VersionName From Version");
-					if(ariable == null || ariable.ToString() != pipeversionname)
+					object dbversion = da.GetDBFieldValue(DatabaseName,"Select top 1 VersionName From Version");
+					if(dbversion == null || dbversion.ToString() != pipeversionname)
 					{
 						MessageBox.Show("数据传输文件版本与当前数据库版本冲突","提示",MessageBoxButtons.OK,MessageBoxIcon.Information);
 						return false;
 					}
 					if(PipeDS.Tables["Version"].Rows[0][1].GetType() == typeof(System.DBNull) ) { MessageBox.Show("数据传输文件版本定义错误","提示",MessageBoxButtons.OK,MessageBoxIcon.Information); return false; }
 					string pipeversion = PipeDS.Tables["Version"].Rows[0][1].ToString();
-					ariable = da.GetDBFieldValue(DatabaseName,"Select top 1 Version From Version");
-					if(ariable == null || ariable.ToString() != pipeversion)
+					dbversion = da.GetDBFieldValue(DatabaseName,"Select top 1 Version From Version");
+					if(dbversion == null || dbversion.ToString() != pipeversion)
 					{
 						MessageBox.Show("数据传输文件版本号与当前数据库版本号冲突","提示",MessageBoxButtons.OK,MessageBoxIcon.Information);
 						return false;
@@ -169,10 +169,10 @@ namespace BelmeRex.Sys
 							}
 						}
 						//构造查询语句
-						string sql2 = this.GetTableSQL(maintablename,true,currenttempstr);
-						if(sql2 == null) return false;
+						string sql = this.GetTableSQL(maintablename,true,currenttempstr);
+						if(sql == null) return false;
 						//取当前表数据
-						if(!this.GetDataFromSQL(DatabaseName,"",maintablename,"","",sql2)) return false;
+						if(!this.GetDataFromSQL(DatabaseName,"",maintablename,"","",sql)) return false;
 						//遍历表及关系开始
 						sRelation = "";
 						if(!this.GetDataFromRelation(DatabaseName,maintablename,currentfilterstr)) return false;
