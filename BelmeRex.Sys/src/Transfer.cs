@@ -680,7 +680,7 @@ namespace BelmeRex.Sys
 			DataRow drSourceMain=null;
 			DataRow drNew=null;
 			string strPrimaryColumn=null;
-			string strTargetPrimaryValue="";
+			string strChildPrimaryColumn="";
             object objRe;
 
 			System.Collections.ArrayList al=null;
@@ -821,10 +821,10 @@ namespace BelmeRex.Sys
 								if(child_pk!=null && child_pk.Length>0)
 								{
 									//如果是表的主键
-									strTargetPrimaryValue=child_pk[0].ColumnName;
+									strChildPrimaryColumn=child_pk[0].ColumnName;
 									//如果目标子表主键是Guid
 									if (child_pk[0].DataType==typeof(System.Guid))
-										drNew[strTargetPrimaryValue]=Guid.NewGuid();
+										drNew[strChildPrimaryColumn]=Guid.NewGuid();
 								}
 								string strTargetForeignColumn=dr.ChildColumns[0].ColumnName;
 								drNew[strTargetForeignColumn]=objOldPrimaryValue;
