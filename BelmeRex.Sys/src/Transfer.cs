@@ -572,7 +572,7 @@ namespace BelmeRex.Sys
 						if (alDataColumr!=null)
 						{
 							//遍历用于转换的来源行
-							foreach (DataRow drSourceMainTemp in drSources)
+							foreach (DataRow drSource in drSources)
 							{
 								iRows++;
 								drNew=dr.ChildTable.NewRow();        
@@ -583,7 +583,7 @@ namespace BelmeRex.Sys
 									{
 										try
 										{
-											objRe=XFormYaccClass.ToSheetParse(ds.From,sTarget,drSourceMainCurrent,drSourceMainTemp);
+											objRe=XFormYaccClass.ToSheetParse(ds.From,sTarget,drSourceMainCurrent,drSource);
 											if(objRe!=null && objRe.GetType()!=typeof(System.DBNull))
 												drNew[ds.ColumnName]=objRe;
 										}
