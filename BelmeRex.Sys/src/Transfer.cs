@@ -649,16 +649,16 @@ namespace BelmeRex.Sys
 
 		/// <summary>找到表TableName的外键
 		/// </summary>
-		/// <param name="sTarget">数据集</param>
+		/// <param name="sh">数据集</param>
 		/// <param name="TableName">表名</param>
 		/// <returns>外键</returns>
-		private string GetForeignKeyName(XSheet sTarget,string TableName)
+		private string GetForeignKeyName(XSheet sh,string TableName)
 		{
 			string strForeignColumn=null;
 
-			if (sTarget.MainTableName!=null)
+			if (sh.MainTableName!=null)
 			{		
-				foreach(DataRelation dr in sTarget.DataSet.Tables[sTarget.MainTableName].ChildRelations)
+				foreach(DataRelation dr in sh.DataSet.Tables[sh.MainTableName].ChildRelations)
 				{
 					if(dr.ChildTable.TableName==TableName)
 					{
