@@ -1357,24 +1357,24 @@ namespace BelmeRex.Sys
 											strRemoteIpAddress="";
 										}
 
-										bool bType=true;
+										bool bContinue=true;
 										if(dr["Condition"]!=null && dr["Condition"].GetType()!=typeof(System.DBNull) && dr["Condition"].ToString().Trim()!="")
 										{
 											Condition=dr["Condition"].ToString().Trim();
-											bType=ParseCondition(null,Condition);
+											bContinue=ParseCondition(null,Condition);
 										}
 
 										XSheet sh=null;
-										if(bType)
+										if(bContinue)
 										{
 											DataAccessProxy.User.ChangeRemotingConnectMode(strRemoteIpAddress);
 									
 											//将数据进行远程传输，没有Action动作
 											sh=new XSheet(null,SheetName,DatabaseName,LocalXsdFile,LocalXmlFile);
-											if(sh!=null) bType=sh.SaveDataToRemoting(false);
+											if(sh!=null) bContinue=sh.SaveDataToRemoting(false);
 										}
 
-										if(bType)
+										if(bContinue)
 										{
 											if(dr["Action"]!=null && dr["Action"].GetType()!=typeof(System.DBNull) && dr["Action"].ToString().Trim()!="")
 											{
