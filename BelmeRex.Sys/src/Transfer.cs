@@ -126,7 +126,7 @@ namespace BelmeRex.Sys
                     //实例化Excel对象
                     objExcel=new Excel.ApplicationClass();
                     
-                    Excel.XlSaveAsAccessMode missbRF=new Excel.XlSaveAsAccessMode();
+                    Excel.XlSaveAsAccessMode accessMode=new Excel.XlSaveAsAccessMode();
                     
         
                     objExcel.Application.Workbooks.Add(true);		
@@ -178,7 +178,7 @@ namespace BelmeRex.Sys
                     }
                     pb.Close();					
                     objExcel.DefaultFilePath=strExcelPath;
-                    objExcel.ActiveWorkbook.SaveAs(FileName+".xls",objExcel.ActiveWorkbook.FileFormat,"","",objExcel.ActiveWorkbook.ReadOnlyRecommended,objExcel.ActiveWorkbook.CreateBackup,missbRF,objExcel.ActiveWorkbook.ConflictResolution,false,"","");
+                    objExcel.ActiveWorkbook.SaveAs(FileName+".xls",objExcel.ActiveWorkbook.FileFormat,"","",objExcel.ActiveWorkbook.ReadOnlyRecommended,objExcel.ActiveWorkbook.CreateBackup,accessMode,objExcel.ActiveWorkbook.ConflictResolution,false,"","");
 
                 
                     
