@@ -1452,8 +1452,7 @@ namespace BelmeRex.Sys
             bool b=true;
             string[] ss;
             string strCommand,strTemp,strCond;
-            string strLine=strAction;
-            ss=strLine.Split(';');
+            ss=strAction.Split(';');
             strCond=null;		
             foreach(string si in ss)
             {
@@ -1480,7 +1479,7 @@ namespace BelmeRex.Sys
                     strCommand=strTemp;
                     try
                     {
-                        object objRe=XFormYaccClass.Parse(strCommand,bf);
+                        XFormYaccClass.Parse(strCommand,bf);
                     }
                     catch(Exception ee)
                     {
