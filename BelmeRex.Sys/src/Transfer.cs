@@ -126,7 +126,7 @@ namespace BelmeRex.Sys
                     //实例化Excel对象
                     objExcel=new Excel.ApplicationClass();
                     
-                    Excel.XlSaveAsAccessMode missbRF=new Excel.XlSaveAsAccessMode();
+                    Excel.XlSaveAsAccessMode accessMode=new Excel.XlSaveAsAccessMode();
                     
         
                     objExcel.Application.Workbooks.Add(true);		
@@ -178,7 +178,7 @@ namespace BelmeRex.Sys
                     }
                     pb.Close();					
                     objExcel.DefaultFilePath=strExcelPath;
-                    objExcel.ActiveWorkbook.SaveAs(FileName+".xls",objExcel.ActiveWorkbook.FileFormat,"","",objExcel.ActiveWorkbook.ReadOnlyRecommended,objExcel.ActiveWorkbook.CreateBackup,missbRF,objExcel.ActiveWorkbook.ConflictResolution,false,"","");
+                    objExcel.ActiveWorkbook.SaveAs(FileName+".xls",objExcel.ActiveWorkbook.FileFormat,"","",objExcel.ActiveWorkbook.ReadOnlyRecommended,objExcel.ActiveWorkbook.CreateBackup,accessMode,objExcel.ActiveWorkbook.ConflictResolution,false,"","");
 
                 
                     
@@ -572,7 +572,7 @@ namespace BelmeRex.Sys
 						if (alDataColumr!=null)
 						{
 							//遍历用于转换的来源行
-							foreach (DataRow drSourceMainTemp in drSources)
+							foreach (DataRow drSource in drSources)
 							{
 								iRows++;
 								drNew=dr.ChildTable.NewRow();        
@@ -583,7 +583,7 @@ namespace BelmeRex.Sys
 									{
 										try
 										{
-											objRe=XFormYaccClass.ToSheetParse(ds.From,sTarget,drSourceMainCurrent,drSourceMainTemp);
+											objRe=XFormYaccClass.ToSheetParse(ds.From,sTarget,drSourceMainCurrent,drSource);
 											if(objRe!=null && objRe.GetType()!=typeof(System.DBNull))
 												drNew[ds.ColumnName]=objRe;
 										}
@@ -649,16 +649,16 @@ namespace BelmeRex.Sys
 
 		/// <summary>找到表TableName的外键
 		/// </summary>
-		/// <param name="sTarget">数据集</param>
+		/// <param name="sh">数据集</param>
 		/// <param name="TableName">表名</param>
 		/// <returns>外键</returns>
-		private string GetForeignKeyName(XSheet sTarget,string TableName)
+		private string GetForeignKeyName(XSheet sh,string TableName)
 		{
 			string strForeignColumn=null;
 
-			if (sTarget.MainTableName!=null)
+			if (sh.MainTableName!=null)
 			{		
-				foreach(DataRelation dr in sTarget.DataSet.Tables[sTarget.MainTableName].ChildRelations)
+				foreach(DataRelation dr in sh.DataSet.Tables[sh.MainTableName].ChildRelations)
 				{
 					if(dr.ChildTable.TableName==TableName)
 					{
@@ -680,7 +680,7 @@ namespace BelmeRex.Sys
 			DataRow drSourceMain=null;
 			DataRow drNew=null;
 			string strPrimaryColumn=null;
-			string strTargetPrimaryValue="";
+			string strChildPrimaryColumn="";
             object objRe;
 
 			System.Collections.ArrayList al=null;
@@ -821,10 +821,10 @@ namespace BelmeRex.Sys
 								if(child_pk!=null && child_pk.Length>0)
 								{
 									//如果是表的主键
-									strTargetPrimaryValue=child_pk[0].ColumnName;
+									strChildPrimaryColumn=child_pk[0].ColumnName;
 									//如果目标子表主键是Guid
 									if (child_pk[0].DataType==typeof(System.Guid))
-										drNew[strTargetPrimaryValue]=Guid.NewGuid();
+										drNew[strChildPrimaryColumn]=Guid.NewGuid();
 								}
 								string strTargetForeignColumn=dr.ChildColumns[0].ColumnName;
 								drNew[strTargetForeignColumn]=objOldPrimaryValue;
@@ -1357,24 +1357,24 @@ namespace BelmeRex.Sys
 											strRemoteIpAddress="";
 										}
 
-										bool bType=true;
+										bool bContinue=true;
 										if(dr["Condition"]!=null && dr["Condition"].GetType()!=typeof(System.DBNull) && dr["Condition"].ToString().Trim()!="")
 										{
 											Condition=dr["Condition"].ToString().Trim();
-											bType=ParseCondition(null,Condition);
+											bContinue=ParseCondition(null,Condition);
 										}
 
 										XSheet sh=null;
-										if(bType)
+										if(bContinue)
 										{
 											DataAccessProxy.User.ChangeRemotingConnectMode(strRemoteIpAddress);
 									
 											//将数据进行远程传输，没有Action动作
 											sh=new XSheet(null,SheetName,DatabaseName,LocalXsdFile,LocalXmlFile);
-											if(sh!=null) bType=sh.SaveDataToRemoting(false);
+											if(sh!=null) bContinue=sh.SaveDataToRemoting(false);
 										}
 
-										if(bType)
+										if(bContinue)
 										{
 											if(dr["Action"]!=null && dr["Action"].GetType()!=typeof(System.DBNull) && dr["Action"].ToString().Trim()!="")
 											{
@@ -1452,8 +1452,7 @@ namespace BelmeRex.Sys
             bool b=true;
             string[] ss;
             string strCommand,strTemp,strCond;
-            string strLine=strAction;
-            ss=strLine.Split(';');
+            ss=strAction.Split(';');
             strCond=null;		
             foreach(string si in ss)
             {
@@ -1480,7 +1479,7 @@ namespace BelmeRex.Sys
                     strCommand=strTemp;
                     try
                     {
-                        object objRe=XFormYaccClass.Parse(strCommand,bf);
+                        XFormYaccClass.Parse(strCommand,bf);
                     }
                     catch(Exception ee)
                     {
