@@ -1,4 +1,3 @@
-// Own code of BelmeRex.Sys: a progress window that the user can cancel (Transfer.ExportToExcel).
 using System;
 using System.Drawing;
 using System.Windows.Forms;
